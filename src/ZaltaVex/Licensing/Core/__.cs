@@ -1,0 +1,159 @@
+using System;
+using System.ComponentModel;
+using System.Threading;
+
+namespace ZaltaVex.Licensing.Core
+{
+	internal sealed partial class LicenseSession
+	{
+		/// <summary>
+		/// Backing delegate for Changed. Each subscribe or unsubscribe replaces it with a new
+		/// combined delegate.
+		/// </summary>
+		internal EventHandler	ChangedHandler;
+
+		internal int	LimitCapacity;
+
+		static LicenseSession()
+		{
+			Bootstrapper.rp();
+			LicenseResources.ComRegistrar.tl();
+		}
+
+		internal LicenseSession(LicenseLimit limit)
+		{
+			Bootstrapper.rp();
+			CurrentLimit = limit;
+			// Capacity is read from the limit only when a limit is assigned, here or in SetLimit.
+			// It is not refreshed otherwise.
+			LimitCapacity = limit.__n62b218a7a977a3c8cf4c5654();
+		}
+
+		public event EventHandler Changed
+		{
+			add
+			{
+				EventHandler eventHandler = ChangedHandler;
+				EventHandler eventHandler2;
+				// Retries until no other thread swapped the delegate between the read and the
+				// exchange, so concurrent subscriptions are not lost.
+				do
+				{
+					eventHandler2 = eventHandler;
+					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange(ref ChangedHandler, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			remove
+			{
+				EventHandler eventHandler = ChangedHandler;
+				EventHandler eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange(ref ChangedHandler, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		private void OnChanged(EventArgs e)
+		{
+			// The local copy stops a concurrent unsubscribe from nulling the handler between the
+			// check and the call.
+			EventHandler eventHandler = ChangedHandler;
+			if (eventHandler != null)
+			{
+				eventHandler(this, e);
+			}
+		}
+
+		public LicenseLimit Limit
+		{
+			get
+			{
+				return CurrentLimit;
+			}
+		}
+
+		public int Capacity
+		{
+			get
+			{
+				return LimitCapacity;
+			}
+		}
+
+		public int Version
+		{
+			get;
+		}
+
+		internal void SetLimit(LicenseLimit limit)
+		{
+			// Both fields are set together so that Capacity always matches the current limit.
+			CurrentLimit = limit;
+			LimitCapacity = limit.__n62b218a7a977a3c8cf4c5654();
+		}
+
+		public LicenseRecord Resolve(object instance, Type type, LicenseOptions options)
+		{
+			return LicenseFactory.cbm((LicenseContext)CurrentLimit, LicenseStrings.tk(649), instance, type, options, (LicenseCallback)null);
+		}
+	}
+
+	internal class CollectionChangedArgs2 : EventArgs
+	{
+		internal object	ElementValue;
+
+		internal CollectionChangeAction	ChangeAction;
+
+		static CollectionChangedArgs2()
+		{
+			Bootstrapper.rn();
+			LicenseResources.ComRegistrar.tl();
+		}
+
+		/// <summary>
+		/// Leaves Element null and Action at 0, which is none of the named CollectionChangeAction
+		/// values.
+		/// </summary>
+		public CollectionChangedArgs2()
+		{
+			Bootstrapper.rp();
+		}
+
+		public CollectionChangedArgs2(CollectionChangeAction action, object element)
+		{
+			Bootstrapper.rp();
+			ElementValue = element;
+			ChangeAction = action;
+		}
+
+		public object Element
+		{
+			get
+			{
+				return ElementValue;
+			}
+			set
+			{
+				ElementValue = value;
+			}
+		}
+
+		public CollectionChangeAction Action
+		{
+			get
+			{
+				return ChangeAction;
+			}
+			set
+			{
+				ChangeAction = value;
+			}
+		}
+	}
+}

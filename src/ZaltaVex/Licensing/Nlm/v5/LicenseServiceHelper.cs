@@ -1,0 +1,95 @@
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Net;
+
+namespace ZaltaVex.Licensing.Nlm.v5
+{
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+    internal static class LicenseServiceHelper
+    {
+        public static Binding CreateBinding(Uri address)
+        {
+            if (address == null)
+                throw new ArgumentNullException("address");
+            
+            string scheme = address.Scheme;
+            if (scheme == "http" || scheme == StringResources.GetString(1374))
+            {
+                var w6 = new BasicHttpBinding();
+                w6.Security.Mode = BasicHttpSecurityMode.None;
+                return w6;
+            }
+            if (scheme == "net.tcp")
+            {
+                var w7 = new NetTcpBinding(SecurityMode.None, false);
+                w7.Name = string.Concat(w7.Name, address.Port.ToString());
+                return w7;
+            }
+            if (scheme == "net.pipe")
+            {
+                var w8 = new NetNamedPipeBinding();
+                w8.Security.Mode = NetNamedPipeSecurityMode.None;
+                return w8;
+            }
+            throw new NotSupportedException(string.Format(Resources.CommunicationException, address.Scheme));
+        }
+        
+        public static bool IsTransientFault(Exception ex)
+        {
+            return ex is TimeoutException || ex is FaultException || ex is CommunicationObjectFaultedException || ex is CommunicationException || ex is ObjectDisposedException || ex is ProtocolException;
+        }
+        
+        
+        public static int CompareAddresses(IPAddress x, IPAddress y)
+        {
+            if (x == null && y == null) return 0;
+            if (x == null) return -1;
+            if (y == null) return 1;
+            if (x.AddressFamily != y.AddressFamily) return x.AddressFamily.CompareTo(y.AddressFamily);
+            
+            var xb = x.GetAddressBytes();
+            var yb = y.GetAddressBytes();
+            if (xb.Length < yb.Length) return -1;
+            if (yb.Length < xb.Length) return 1;
+            
+            for (var i = 0; i <= xb.Length - 1; i++)
+            {
+                var compare = xb[i].CompareTo(yb[i]);
+                if (compare != 0)
+                    return compare;
+            }
+            return 0;
+        }
+        public static Uri BuildServiceUri(string address, int port, LMProvider provider)
+        {
+            string scheme;
+            switch (provider)
+            {
+                case LMProvider.HTTP:
+                    scheme = "http";
+                    break;
+                case LMProvider.TCP:
+                    scheme = "net.tcp";
+                    break;
+                case LMProvider.NPipe:
+                    scheme = "net.pipe";
+                    break;
+                case LMProvider.HTTPS:
+                    scheme = StringResources.GetString(1910);
+                    break;
+                case LMProvider.Custom:
+                    scheme = StringResources.GetString(1911);
+                    break;
+                default:
+                    scheme = "http";
+                    break;
+            }
+            if (port <= 0)
+                port = 80;
+            if (address == null || address.Length == 0)
+                address = "*";
+            return new Uri(string.Format("{2}://{0}:{1}/nlm/", address, port, scheme));
+        }
+    }
+}
