@@ -103,8 +103,8 @@ namespace ZaltaVex.Licensing.Core {
       /// </summary>
       static BrowserHost() {
          Registry = new Hashtable();
-         cfy(LicenseStrings.tk(536), new ProtocolHandlerA());
-         cfy(LicenseStrings.tk(537), new LicenseCheck());
+         cfy(LicenseStrings.GetString(536), new ProtocolHandlerA());
+         cfy(LicenseStrings.GetString(537), new LicenseCheck());
       }
       
       [Browsable(false)]
@@ -114,13 +114,13 @@ namespace ZaltaVex.Licensing.Core {
             // With no control attached yet, the getter returns null instead of throwing.
             if (ControlType == null) return null;
             // A result that is not a string also comes back as null through the as-cast.
-            return ControlType.InvokeMember(LicenseStrings.tk(550), BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty, null, ControlObject, new object[0]) as string;
+            return ControlType.InvokeMember(LicenseStrings.GetString(550), BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty, null, ControlObject, new object[0]) as string;
          }
          
          set {
             string key = value;
             // Null or empty input is replaced by the same fixed target that WriteHtml loads first.
-            if (value == null || value.ToString().Length == 0) key = LicenseStrings.tk(540);
+            if (value == null || value.ToString().Length == 0) key = LicenseStrings.GetString(540);
             cgb(key);
          }
       }
@@ -169,14 +169,14 @@ namespace ZaltaVex.Licensing.Core {
          if (hadFocus) this.SelectNextControl(this, true, true, true, true);
          // Loads the same default target as an empty Url, then suspends rendering before the
          // document object is fetched.
-         cgb(LicenseStrings.tk(540));
+         cgb(LicenseStrings.GetString(540));
          SuspendRendering();
-         object document = ControlType.InvokeMember(LicenseStrings.tk(541), BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty, null, ControlObject, new object[0]);
+         object document = ControlType.InvokeMember(LicenseStrings.GetString(541), BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty, null, ControlObject, new object[0]);
          Type documentType = document.GetType();
          // The whole string goes to the first late-bound document call. The second call takes no
          // arguments and comes after it.
-         documentType.InvokeMember(LicenseStrings.tk(542), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, document, new object[] {html});
-         documentType.InvokeMember(LicenseStrings.tk(543), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, document, new object[0]);
+         documentType.InvokeMember(LicenseStrings.GetString(542), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, document, new object[] {html});
+         documentType.InvokeMember(LicenseStrings.GetString(543), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, document, new object[0]);
          SuspendRendering();
          if (hadFocus) this.Focus();
       }
@@ -185,7 +185,7 @@ namespace ZaltaVex.Licensing.Core {
          // Every exception is swallowed, including the NullReferenceException raised while
          // ControlType is still null. Calling this before attach therefore does nothing.
          try {
-            ControlType.InvokeMember(LicenseStrings.tk(544), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
+            ControlType.InvokeMember(LicenseStrings.GetString(544), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
          } catch (Exception) {
          }
       }
@@ -195,21 +195,21 @@ namespace ZaltaVex.Licensing.Core {
       /// </summary>
       public void StopLoading() {
          try {
-            ControlType.InvokeMember(LicenseStrings.tk(545), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
+            ControlType.InvokeMember(LicenseStrings.GetString(545), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
          } catch {
          }
       }
       
       public void GoBack() {
          try {
-            ControlType.InvokeMember(LicenseStrings.tk(546), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
+            ControlType.InvokeMember(LicenseStrings.GetString(546), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
          } catch {
          }
       }
       
       public void GoForward() {
          try {
-            ControlType.InvokeMember(LicenseStrings.tk(547), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
+            ControlType.InvokeMember(LicenseStrings.GetString(547), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, new object[0]);
          } catch {
          }
       }
@@ -229,7 +229,7 @@ namespace ZaltaVex.Licensing.Core {
          // Unlike the navigation helpers this has no catch, so failures reach the caller,
          // including calls made before attach.
          object[] args = new object[] {command, options, Type.Missing, Type.Missing};
-         ControlType.InvokeMember(LicenseStrings.tk(548), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, args);
+         ControlType.InvokeMember(LicenseStrings.GetString(548), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, args);
       }
       
       void IBrowserEvents.__nf4e48e664a603543865edc77(string text) {
@@ -426,12 +426,12 @@ namespace ZaltaVex.Licensing.Core {
             count = (uint) Math.Min(count, ReadBuffer.Length);
             bytesRead = (uint) Content.Read(ReadBuffer, 0, (int) count);
             Marshal.Copy(ReadBuffer, 0, buffer, (int) bytesRead);
-            sink.ReportProgress(5, LicenseStrings.tk(533));
+            sink.ReportProgress(5, LicenseStrings.GetString(533));
             // Zero bytes means the stream is exhausted. Completion data and a result of 200 are
             // reported once, and Content is released so that later calls take the null branch.
             if (bytesRead == 0) {
                sink.ReportData(4, 100, 100);
-               sink.ReportResult(0, 200, LicenseStrings.tk(534));
+               sink.ReportResult(0, 200, LicenseStrings.GetString(534));
                if (Content != null) Content.Close();
                Content = null;
             }

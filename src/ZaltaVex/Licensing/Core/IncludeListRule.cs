@@ -16,7 +16,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return Localization.Localize(LicenseStrings.Get( 1471));
+				return Localization.Localize(LicenseStrings.GetString( 1471));
 			}
 		}
 		
@@ -31,7 +31,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return LicenseStrings.Get( 1342);
+				return LicenseStrings.GetString( 1342);
 			}
 		}
 		
@@ -42,11 +42,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (limit == value)
 					return;
 				limit = value;
-				OnPropertyChanged(LicenseStrings.Get( 334));
+				OnPropertyChanged(LicenseStrings.GetString( 334));
 			}
 		}
 		
@@ -57,25 +57,25 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (showAll == value)
 					return;
 				showAll = value;
-				OnPropertyChanged(LicenseStrings.Get( 1474));
+				OnPropertyChanged(LicenseStrings.GetString( 1474));
 			}
 		}
 		
 		private void OnEntriesChanged(object sender, CollectionChangedArgs2 e)
 		{
-			OnCollectionChanged(sender, LicenseStrings.Get( 1467), e);
+			OnCollectionChanged(sender, LicenseStrings.GetString( 1467), e);
 		}
 		
-		protected override bool ReadItems(XmlReader reader)
+		protected override bool ReadSettings(XmlReader reader)
 		{
 			entries.Clear();
-			var value = reader.GetAttribute(LicenseStrings.Get( 315));
+			var value = reader.GetAttribute(LicenseStrings.GetString( 315));
 			limit = value == null ? -1 : HostDetector.ParseInt(value);
-			showAll = reader.GetAttribute(LicenseStrings.Get( 1469)) == LicenseStrings.Get( 117);
+			showAll = reader.GetAttribute(LicenseStrings.GetString( 1469)) == LicenseStrings.GetString( 117);
 			if (reader.IsEmptyElement)
 			{
 				reader.Read();
@@ -87,11 +87,11 @@ namespace ZaltaVex.Licensing.Core
 				if (reader.IsStartElement())
 				{
 					string name = reader.Name;
-					if (name == LicenseStrings.Get( 1467))
+					if (name == LicenseStrings.GetString( 1467))
 					{
-						entries.ReadFrom(reader, LicenseStrings.Get( 1467), LicenseStrings.Get( 98), LicenseStrings.Get( 315), false);
+						entries.ReadXml(reader, LicenseStrings.GetString( 1467), LicenseStrings.GetString( 98), LicenseStrings.GetString( 315), false);
 					}
-					else if (name == LicenseStrings.Get( 248))
+					else if (name == LicenseStrings.GetString( 248))
 					{
 						if (!ReadChildLimit(reader))
 							return false;

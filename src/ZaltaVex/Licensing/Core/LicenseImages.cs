@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace ZaltaVex.Licensing.Core
+namespace ZaltaVex.Licensing.v5
 {
 	internal sealed partial class LicenseImages
 	{
@@ -131,16 +131,15 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				// This property caches in the field dec rather than an Image08 field.
-				if (dec == null)
+				if (Image08 == null)
 				{
 					using (var stream = new System.IO.MemoryStream(ImageData08))
 					{
 						var image = Image.FromStream(stream);
-						dec = new Bitmap(image, image.Size);
+						Image08 = new Bitmap(image, image.Size);
 					}
 				}
-				return dec;
+				return Image08;
 			}
 		}
 
@@ -198,8 +197,7 @@ namespace ZaltaVex.Licensing.Core
 			{
 				if (Image12 == null)
 				{
-					// The source array here is del rather than an ImageData12 array.
-					using (var stream = new System.IO.MemoryStream(del))
+					using (var stream = new System.IO.MemoryStream(ImageData12))
 					{
 						var image = Image.FromStream(stream);
 						Image12 = new Bitmap(image, image.Size);
@@ -275,7 +273,7 @@ namespace ZaltaVex.Licensing.Core
 		}
 
 		/// <summary>
-		/// There is no EmbeddedImage16. This property reads dev and caches in Image16, so from here
+		/// There is no EmbeddedImage16. This property reads ImageData16 and caches in Image16, so from here
 		/// the field numbers run one below the property numbers.
 		/// </summary>
 		public static Image EmbeddedImage17
@@ -284,7 +282,7 @@ namespace ZaltaVex.Licensing.Core
 			{
 				if (Image16 == null)
 				{
-					using (var stream = new System.IO.MemoryStream(dev))
+					using (var stream = new System.IO.MemoryStream(ImageData16))
 					{
 						var image = Image.FromStream(stream);
 						Image16 = new Bitmap(image, image.Size);

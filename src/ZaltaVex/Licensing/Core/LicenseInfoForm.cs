@@ -18,12 +18,12 @@ namespace ZaltaVex.Licensing.Core
 
 		private void OkButton_Click(object sender, EventArgs e)
 		{
-			CloseDialog(global::DialogResult.Cancel);
+			CloseDialog(DialogResult.Cancel);
 		}
 		
 		private void CloseButton_Click(object sender, EventArgs e)
 		{
-			CloseDialog(global::DialogResult.Cancel);
+			CloseDialog(DialogResult.Cancel);
 		}
 		
 		private void ResetButton_Click(object sender, EventArgs e)
@@ -33,8 +33,8 @@ namespace ZaltaVex.Licensing.Core
 		
 		private void CopyButton_Click(object sender, EventArgs e)
 		{
-			ClipboardHelper.SetData(DataFormats.Text, TextFormatter.Format(LicenseStrings.Get( 586), LicenseLimit.RequestFormat, new string[] { textBox1.Text, textBox5.Text, comboBox1.SelectedItem.ToString()}));
-			ShowMessage(LicenseStrings.Get( 587), LicenseStrings.Get( 588), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			ClipboardHelper.SetData(DataFormats.Text, TextFormatter.Format(LicenseStrings.GetString( 586), LicenseLimit.RequestFormat, new string[] { textBox1.Text, textBox5.Text, comboBox1.SelectedItem.ToString()}));
+			ShowMessage(LicenseStrings.GetString( 587), LicenseStrings.GetString( 588), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 		}
 
 		protected internal override void ApplyState(bool safeToChange)

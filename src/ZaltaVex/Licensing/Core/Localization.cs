@@ -18,7 +18,7 @@ internal sealed class Localization
 
 	static Localization()
 	{
-		SharedLocalizer = new ResourceLocalizer(LicenseStrings.tk(417));
+		SharedLocalizer = new ResourceLocalizer(LicenseStrings.GetString(417));
 	}
 
 	public static ResourceLocalizer Instance

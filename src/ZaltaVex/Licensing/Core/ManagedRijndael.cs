@@ -73,7 +73,7 @@ internal class ManagedRijndael : System.Security.Cryptography.Rijndael
 				continue;
 			if (param[5].ParameterType != typeof(PaddingMode))
 				continue;
-			if (param[6].ParameterType.Name != LicenseStrings.tk(1653))
+			if (param[6].ParameterType.Name != LicenseStrings.GetString(1653))
 				continue;
 
 			return ci.Invoke(new object[] { rgbKey, cipherMode, rgbIV,

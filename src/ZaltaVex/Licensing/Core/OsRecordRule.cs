@@ -17,19 +17,19 @@ namespace ZaltaVex.Licensing.Core
 		
 		private void OnExtraRecordsChanged(object sender, CollectionChangedArgs2 e)
 		{
-			OnCollectionChanged(sender, LicenseStrings.Get( 1385), e);
+			OnCollectionChanged(sender, LicenseStrings.GetString( 1385), e);
 		}
 		
 		private void OnRecordsChanged(object sender, CollectionChangedArgs2 e)
 		{
-			OnCollectionChanged(sender, LicenseStrings.Get( 1386), e);
+			OnCollectionChanged(sender, LicenseStrings.GetString( 1386), e);
 		}
 		
 		public override string Title
 		{
 			get
 			{
-				return Localization.Localize(LicenseStrings.Get( 1391));
+				return Localization.Localize(LicenseStrings.GetString( 1391));
 			}
 		}
 		
@@ -37,7 +37,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return LicenseStrings.Get( 1338);
+				return LicenseStrings.GetString( 1338);
 			}
 		}
 		
@@ -59,7 +59,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			if (IsMatch(context))
 				return base.Execute(context);
-			return context.ReportError(LicenseStrings.Get( 1387), this);
+			return context.ReportError(LicenseStrings.GetString( 1387), this);
 		}
 		
 		public override ValidationStatus CheckStatus(LicenseCallback context)
@@ -84,17 +84,17 @@ namespace ZaltaVex.Licensing.Core
 				if (reader.IsStartElement())
 				{
 					string name = reader.Name;
-					if (name == LicenseStrings.Get( 1388))
+					if (name == LicenseStrings.GetString( 1388))
 					{
 						if (!ReadRecords(records, reader))
 							return false;
 					}
-					else if (name == LicenseStrings.Get( 1389))
+					else if (name == LicenseStrings.GetString( 1389))
 					{
 						if (!ReadRecords(extraRecords, reader))
 							return false;
 					}
-					else if (name == LicenseStrings.Get( 248))
+					else if (name == LicenseStrings.GetString( 248))
 					{
 						if (!ReadChildLimit(reader))
 							return false;
@@ -124,7 +124,7 @@ namespace ZaltaVex.Licensing.Core
 			{
 				if (reader.IsStartElement())
 				{
-					if (reader.Name == LicenseStrings.Get( 1390))
+					if (reader.Name == LicenseStrings.GetString( 1390))
 					{
 						var record = new OsRecord();
 						if (!record.ReadXml(reader))
@@ -149,7 +149,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			if (records.Count > 0)
 			{
-				writer.WriteStartElement(LicenseStrings.Get( 1388));
+				writer.WriteStartElement(LicenseStrings.GetString( 1388));
 				foreach (object record in records)
 				{
 					if (!((OsRecord)record).WriteXml(writer))
@@ -159,7 +159,7 @@ namespace ZaltaVex.Licensing.Core
 			}
 			if (extraRecords.Count > 0)
 			{
-				writer.WriteStartElement(LicenseStrings.Get( 1389));
+				writer.WriteStartElement(LicenseStrings.GetString( 1389));
 				foreach (object record in extraRecords)
 				{
 					if (!((OsRecord)record).WriteXml(writer))

@@ -15,7 +15,7 @@ namespace ZaltaVex.Licensing.Core
 		
 		private void OnItemsChanged(object sender, CollectionChangedArgs2 e)
 		{
-			OnCollectionChanged(sender, LicenseStrings.Get( 1502), e);
+			OnCollectionChanged(sender, LicenseStrings.GetString( 1502), e);
 		}
 		
 		public StringCollection Items{
@@ -32,11 +32,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (flags != value)
 				{
 					flags = value;
-					OnPropertyChanged(LicenseStrings.Get( 1388));
+					OnPropertyChanged(LicenseStrings.GetString( 1388));
 				}
 			}
 		}
@@ -45,7 +45,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return Localization.Localize(LicenseStrings.Get( 1507));
+				return Localization.Localize(LicenseStrings.GetString( 1507));
 			}
 		}
 		
@@ -53,7 +53,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return LicenseStrings.Get( 1344);
+				return LicenseStrings.GetString( 1344);
 			}
 		}
 		
@@ -72,11 +72,11 @@ namespace ZaltaVex.Licensing.Core
 			if (reportErrors)
 			{
 				if (flags == FlagSet.None)
-					context.ReportError(LicenseStrings.Get( 1503), this);
+					context.ReportError(LicenseStrings.GetString( 1503), this);
 				else if ((flags & FlagSet.None) == 0)
-					context.ReportError(LicenseStrings.Get( 1504), this, new object[] {HostDetector.FormatValue(flags, null)});
+					context.ReportError(LicenseStrings.GetString( 1504), this, new object[] {HostDetector.FormatValue(flags, null)});
 				else
-					context.ReportError(LicenseStrings.Get( 1505), this);
+					context.ReportError(LicenseStrings.GetString( 1505), this);
 			}
 			return false;
 		}
@@ -98,15 +98,15 @@ namespace ZaltaVex.Licensing.Core
 		protected override bool WriteSettings(XmlWriter writer, SigningKey signing)
 		{
 			if (flags != 0)
-				writer.WriteAttributeString(LicenseStrings.Get( 1506), ((int)flags).ToString());
-			items.WriteTo(writer, null, LicenseStrings.Get( 1344), LicenseStrings.Get( 113));
+				writer.WriteAttributeString(LicenseStrings.GetString( 1506), ((int)flags).ToString());
+			items.WriteXml(writer, null, LicenseStrings.GetString( 1344), LicenseStrings.GetString( 113));
 			return true;
 		}
 		
 		protected override bool ReadSettings(XmlReader reader)
 		{
 			items.Clear();
-			var value = reader.GetAttribute(LicenseStrings.Get( 1506));
+			var value = reader.GetAttribute(LicenseStrings.GetString( 1506));
 			if (value != null)
 				flags = (FlagSet)HostDetector.ParseInt(value);
 			else
@@ -122,12 +122,12 @@ namespace ZaltaVex.Licensing.Core
 				if (reader.IsStartElement())
 				{
 					string name = reader.Name;
-					if (name == LicenseStrings.Get( 1344))
+					if (name == LicenseStrings.GetString( 1344))
 					{
-						if (!items.ReadFrom(reader, null, LicenseStrings.Get( 1344), LicenseStrings.Get( 113), false))
+						if (!items.ReadXml(reader, null, LicenseStrings.GetString( 1344), LicenseStrings.GetString( 113), false))
 							return false;
 					}
-					else if (name == LicenseStrings.Get( 248))
+					else if (name == LicenseStrings.GetString( 248))
 					{
 						if (!ReadChildLimit(reader))
 							return false;

@@ -9,8 +9,8 @@ namespace ZaltaVex.Licensing.Core
     static ProductKeyProvider()
     {
       names = new List<string>();
-      names.Add(LicenseStrings.Get( 1463));
-      names.Add(LicenseStrings.Get( 1464));
+      names.Add(LicenseStrings.GetString( 1463));
+      names.Add(LicenseStrings.GetString( 1464));
     }
     public ProductKeyProvider()
     {
@@ -20,7 +20,7 @@ namespace ZaltaVex.Licensing.Core
     {
       get
       {
-        return Localization.Localize(LicenseStrings.Get( 1465));
+        return Localization.Localize(LicenseStrings.GetString( 1465));
       }
     }
     
@@ -28,7 +28,7 @@ namespace ZaltaVex.Licensing.Core
     {
       get
       {
-        return LicenseStrings.Get( 1466);
+        return LicenseStrings.GetString( 1466);
       }
     }
     
@@ -36,7 +36,7 @@ namespace ZaltaVex.Licensing.Core
     {
       get
       {
-        return defaultName ?? LicenseStrings.Get( 1463);
+        return defaultName ?? LicenseStrings.GetString( 1463);
       }
     }
     public override IList<string> Names
@@ -53,11 +53,11 @@ namespace ZaltaVex.Licensing.Core
     }
 
     
-    protected override bool WriteXml(XmlWriter writer, SigningKey signing)
+    protected override bool WriteSettings(XmlWriter writer, SigningKey signing)
     {
       return true;
     }
-    protected override bool ReadXml(XmlReader reader)
+    protected override bool ReadSettings(XmlReader reader)
     {
       return ReadBaseElements( reader);
     }

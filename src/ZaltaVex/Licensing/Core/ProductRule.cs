@@ -16,7 +16,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return Localization.Localize(LicenseStrings.Get( 1425));
+				return Localization.Localize(LicenseStrings.GetString( 1425));
 			}
 		}
 		
@@ -24,7 +24,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return LicenseStrings.Get( 1339);
+				return LicenseStrings.GetString( 1339);
 			}
 		}
 		
@@ -35,11 +35,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (description != value)
 				{
 					description = value;
-					OnPropertyChanged(LicenseStrings.Get( 1426));
+					OnPropertyChanged(LicenseStrings.GetString( 1426));
 				}
 			}
 		}
@@ -51,11 +51,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (this.value != value)
 				{
 					this.value = value;
-					OnPropertyChanged(LicenseStrings.Get( 1427));
+					OnPropertyChanged(LicenseStrings.GetString( 1427));
 				}
 			}
 		}
@@ -67,11 +67,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (isEnabled != value)
 				{
 					isEnabled = value;
-					OnPropertyChanged(LicenseStrings.Get( 1428));
+					OnPropertyChanged(LicenseStrings.GetString( 1428));
 				}
 			}
 		}
@@ -83,11 +83,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (isPermanent != value)
 				{
 					isPermanent = value;
-					OnPropertyChanged(LicenseStrings.Get( 1429));
+					OnPropertyChanged(LicenseStrings.GetString( 1429));
 				}
 			}
 		}
@@ -98,8 +98,8 @@ namespace ZaltaVex.Licensing.Core
 			{
 				string message = description;
 				if (message == null)
-					message = Localization.Localize(LicenseStrings.Get( 1419), value);
-				return context.ReportError(LicenseStrings.Get( 1420), this, new object[] {message});
+					message = Localization.Localize(LicenseStrings.GetString( 1419), value);
+				return context.ReportError(LicenseStrings.GetString( 1420), this, new object[] {message});
 			}
 			return base.Validate(context);
 		}
@@ -110,8 +110,8 @@ namespace ZaltaVex.Licensing.Core
 			{
 				string message = description;
 				if (message == null)
-					message = Localization.Localize(LicenseStrings.Get( 1419), value);
-				return context.ReportError(LicenseStrings.Get( 1420), this, new object[] {message});
+					message = Localization.Localize(LicenseStrings.GetString( 1419), value);
+				return context.ReportError(LicenseStrings.GetString( 1420), this, new object[] {message});
 			}
 			return base.Verify(context);
 		}
@@ -127,24 +127,24 @@ namespace ZaltaVex.Licensing.Core
 		{
 			if (value == null)
 				return false;
-			writer.WriteAttributeString(LicenseStrings.Get( 1421), value);
+			writer.WriteAttributeString(LicenseStrings.GetString( 1421), value);
 			if (description != null)
-				writer.WriteAttributeString(LicenseStrings.Get( 1422), description);
+				writer.WriteAttributeString(LicenseStrings.GetString( 1422), description);
 			if (!isPermanent)
-				writer.WriteAttributeString(LicenseStrings.Get( 1423), LicenseStrings.Get( 77));
+				writer.WriteAttributeString(LicenseStrings.GetString( 1423), LicenseStrings.GetString( 77));
 			if (!isEnabled)
-				writer.WriteAttributeString(LicenseStrings.Get( 1424), LicenseStrings.Get( 77));
+				writer.WriteAttributeString(LicenseStrings.GetString( 1424), LicenseStrings.GetString( 77));
 			return true;
 		}
 		
 		protected override bool ReadSettings(XmlReader reader)
 		{
-			value = reader.GetAttribute(LicenseStrings.Get( 1421));
+			value = reader.GetAttribute(LicenseStrings.GetString( 1421));
 			if (value == null)
 				return false;
-			description = reader.GetAttribute(LicenseStrings.Get( 1422));
-			isEnabled = reader.GetAttribute(LicenseStrings.Get( 1424)) != LicenseStrings.Get( 77);
-			isPermanent = reader.GetAttribute(LicenseStrings.Get( 1423)) != LicenseStrings.Get( 77);
+			description = reader.GetAttribute(LicenseStrings.GetString( 1422));
+			isEnabled = reader.GetAttribute(LicenseStrings.GetString( 1424)) != LicenseStrings.GetString( 77);
+			isPermanent = reader.GetAttribute(LicenseStrings.GetString( 1423)) != LicenseStrings.GetString( 77);
 			return ReadBaseElements(reader);
 		}
 	}

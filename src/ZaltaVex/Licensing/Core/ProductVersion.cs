@@ -130,10 +130,10 @@ internal sealed partial class ProductVersion :
 					if (s.Length == 0)
 						continue;
 					if (MajorValue == -1)
-						MajorValue = HostDetector.dnd(s);
+						MajorValue = HostDetector.ParseInt(s);
 					else
 					if (MinorValue == -1)
-						MinorValue = HostDetector.dnd(s);
+						MinorValue = HostDetector.ParseInt(s);
 					else
 					if (s.Length > 0 && (s[0] == 'R' || s[0] == 'r'))
 					{
@@ -150,26 +150,26 @@ internal sealed partial class ProductVersion :
 							}
 							if (s.Length <= 0)
 								continue;
-							RevisionValue = HostDetector.dnd(s);
+							RevisionValue = HostDetector.ParseInt(s);
 						}
 						else
-							RevisionValue = HostDetector.dnd(s.Substring(1));
+							RevisionValue = HostDetector.ParseInt(s.Substring(1));
 					}
 					else
 					if (BuildValue == -1)
 					{
-						BuildValue = HostDetector.dnd(s);
+						BuildValue = HostDetector.ParseInt(s);
 						BuildName = GetRuntimeName(BuildValue);
 					}
 					else
 					if (RevisionValue == -1)
-						RevisionValue = HostDetector.dnd(s);
+						RevisionValue = HostDetector.ParseInt(s);
 					else
 					{
 						// Later suffix tokens are joined with the separator from the string table.
 						// The first one is stored as is.
 						if (SuffixText != null)
-							SuffixText += LicenseStrings.tk(431);
+							SuffixText += LicenseStrings.GetString(431);
 						SuffixText += s;
 					}
 				}
@@ -178,7 +178,7 @@ internal sealed partial class ProductVersion :
 			{
 				// Any conversion failure is rethrown as a LicenseException carrying the original
 				// text.
-				throw new LicenseException(LicenseStrings.tk(1656), ex, new object[] { a });
+				throw new LicenseException(LicenseStrings.GetString(1656), ex, new object[] { a });
 			}
 		}
 	}
@@ -192,30 +192,30 @@ internal sealed partial class ProductVersion :
 		{
 		case 1000:
 		case 3300:
-			return LicenseStrings.tk(364);
+			return LicenseStrings.GetString(364);
 
 		case 1100:
 		case 5000:
-			return LicenseStrings.tk(1657);
+			return LicenseStrings.GetString(1657);
 
 		case 2000:
 		case 3600:
 		case 50727:
-			return LicenseStrings.tk(1658);
+			return LicenseStrings.GetString(1658);
 
 		case 3000:
 		case 4506:
 		case 6920:
-			return LicenseStrings.tk(1659);
+			return LicenseStrings.GetString(1659);
 
 		case 3500:
 		case 21022:
 		case 30729:
-			return LicenseStrings.tk(1660);
+			return LicenseStrings.GetString(1660);
 
 		case 4000:
 		case 30319:
-			return LicenseStrings.tk(1661);
+			return LicenseStrings.GetString(1661);
 
 		}
 		return null;
@@ -260,7 +260,7 @@ internal sealed partial class ProductVersion :
 
 		// A null format uses the default pattern from the string table.
 		if (format == null)
-			format = LicenseStrings.tk(1662);
+			format = LicenseStrings.GetString(1662);
 		for (int n = 0; n < format.Length; n++)
 		{
 			char		c = format[n];
@@ -327,7 +327,7 @@ internal sealed partial class ProductVersion :
 						{
 							if (RevisionValue >= 0)
 							{
-								res.Append(LicenseStrings.tk(1663));
+								res.Append(LicenseStrings.GetString(1663));
 								res.Append(RevisionValue);
 							}
 						}

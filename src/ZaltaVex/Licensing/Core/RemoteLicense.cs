@@ -19,14 +19,12 @@ namespace ZaltaVex.Licensing.Core
 		public bool ValidateUri(Uri uri)
 		{
 			// A null uri throws; every non-null uri is accepted.
-			ArgumentChecks.ThrowIfNull(uri, LicenseStrings.GetString(1627));
+			ArgumentChecks.AssertNotNull(uri, LicenseStrings.GetString(1627));
 			return true;
 		}
 		static LicenseCheck()
 		{
-			Bootstrapper.InitializeType();
-			LicenseResources.ClassRegistrar.Register();
-			LicenseResources.ComRegistrar.Register();
+			Bootstrapper.EnsureInitialized();
 		}
 	}
 	internal sealed class HttpSettings
@@ -38,7 +36,7 @@ namespace ZaltaVex.Licensing.Core
 		internal string UserAgent;
 		public HttpSettings()
 		{
-			Bootstrapper.InitializeType();
+			Bootstrapper.EnsureInitialized();
 			// Header lookups ignore case, so "User-Agent" and "user-agent" refer to the same
 			// entry.
 			Headers = new NameValueCollection(new CaseInsensitiveHashCodeProvider(), new CaseInsensitiveComparer());
@@ -47,9 +45,7 @@ namespace ZaltaVex.Licensing.Core
 		}
 		static HttpSettings()
 		{
-			Bootstrapper.InitializeAssembly();
-			LicenseResources.ClassRegistrar.Register();
-			LicenseResources.ComRegistrar.Register();
+			Bootstrapper.EnsureInitialized();
 		}
 	}
 }

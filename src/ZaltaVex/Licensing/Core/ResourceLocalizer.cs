@@ -108,10 +108,10 @@ internal sealed partial class ResourceLocalizer
 			// table are never searched.
 			if (found is System.Reflection.Emit.AssemblyBuilder
 				|| found.GetType().Name == "WinFormsAssemblyBuilder"
-				|| foundname.StartsWith(LicenseStrings.tk(477))
-				|| foundname.StartsWith(LicenseStrings.tk(737))
-				|| foundname.StartsWith(LicenseStrings.tk(738))
-				|| foundname.StartsWith(LicenseStrings.tk(739)))
+				|| foundname.StartsWith(LicenseStrings.GetString(477))
+				|| foundname.StartsWith(LicenseStrings.GetString(737))
+				|| foundname.StartsWith(LicenseStrings.GetString(738))
+				|| foundname.StartsWith(LicenseStrings.GetString(739)))
 				continue;
 
 			// The first assembly that yields a string wins.

@@ -4,11 +4,12 @@ using System.IO;
 using System.Xml;
 using System.CodeDom;
 using System.Reflection;
+using ZaltaVex.Licensing.v5;
 
 namespace ZaltaVex.Licensing.Core
 {
 	[Serializable()]
-	internal sealed partial class ScriptValidationRule : SettingsBase
+	internal sealed partial class ScriptValidationRule : LicenseBase
 	{
 		public ScriptValidationRule()
 		{
@@ -19,7 +20,7 @@ namespace ZaltaVex.Licensing.Core
 		
 		private void OnDependenciesChanged(object sender, CollectionChangedArgs2 e)
 		{
-			OnCollectionChanged(sender, LicenseStrings.Get( 246), e);
+			OnCollectionChanged(sender, LicenseStrings.GetString( 246), e);
 		}
 		
 		public string Language{
@@ -29,17 +30,17 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (language != value)
 				{
 					if (value != null)
 					{
 						string upper = value.ToUpper();
-						if (upper != LicenseStrings.Get( 1486) && upper != LicenseStrings.Get( 1485) && upper != LicenseStrings.Get( 1484) && upper != LicenseStrings.Get( 1487) && upper != LicenseStrings.Get( 1489) && upper != LicenseStrings.Get( 1488))
-							throw new LicenseException(LicenseStrings.Get( 1490));
+						if (upper != LicenseStrings.GetString( 1486) && upper != LicenseStrings.GetString( 1485) && upper != LicenseStrings.GetString( 1484) && upper != LicenseStrings.GetString( 1487) && upper != LicenseStrings.GetString( 1489) && upper != LicenseStrings.GetString( 1488))
+							throw new LicenseException(LicenseStrings.GetString( 1490));
 					}
 					language = value;
-					OnPropertyChanged(LicenseStrings.Get( 1497));
+					OnPropertyChanged(LicenseStrings.GetString( 1497));
 				}
 			}
 		}
@@ -51,12 +52,12 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (primaryCode != value)
 				{
 					ValidateMethodReference(value);
 					primaryCode = value;
-					OnPropertyChanged(LicenseStrings.Get( 1498));
+					OnPropertyChanged(LicenseStrings.GetString( 1498));
 					embeddedAssembly = null;
 					compiledType = null;
 				}
@@ -64,13 +65,13 @@ namespace ZaltaVex.Licensing.Core
 		}
 		private void ValidateMethodReference(string code)
 		{
-			if (code != null && code.StartsWith(LicenseStrings.Get( 1475)))
+			if (code != null && code.StartsWith(LicenseStrings.GetString( 1475)))
 			{
 				var comma = code.IndexOf(',');
 				if (comma == -1)
-					throw new LicenseException(LicenseStrings.Get( 1476));
+					throw new LicenseException(LicenseStrings.GetString( 1476));
 				if (code.LastIndexOf('.', comma) == -1)
-					throw new LicenseException(LicenseStrings.Get( 1476));
+					throw new LicenseException(LicenseStrings.GetString( 1476));
 			}
 		}
 		
@@ -81,12 +82,12 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (secondaryCode != value)
 				{
 					ValidateMethodReference(value);
 					secondaryCode = value;
-					OnPropertyChanged(LicenseStrings.Get( 1499));
+					OnPropertyChanged(LicenseStrings.GetString( 1499));
 					embeddedAssembly = null;
 					compiledType = null;
 				}
@@ -100,11 +101,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (cacheAssembly != value)
 				{
 					cacheAssembly = value;
-					OnPropertyChanged(LicenseStrings.Get( 1500));
+					OnPropertyChanged(LicenseStrings.GetString( 1500));
 				}
 			}
 		}
@@ -120,7 +121,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return Localization.Localize(LicenseStrings.Get( 1501));
+				return Localization.Localize(LicenseStrings.GetString( 1501));
 			}
 		}
 		
@@ -128,7 +129,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return LicenseStrings.Get( 1343);
+				return LicenseStrings.GetString( 1343);
 			}
 		}
 		
@@ -136,9 +137,9 @@ namespace ZaltaVex.Licensing.Core
 		{
 			if (compiledType == null)
 			{
-				if (primaryCode == null || primaryCode.StartsWith( LicenseStrings.Get( 1475)))
+				if (primaryCode == null || primaryCode.StartsWith( LicenseStrings.GetString( 1475)))
 				{
-					if (secondaryCode == null || secondaryCode.StartsWith( LicenseStrings.Get( 1475)))
+					if (secondaryCode == null || secondaryCode.StartsWith( LicenseStrings.GetString( 1475)))
 					{
 						compiledType = typeof(object);
 						return;
@@ -168,13 +169,13 @@ namespace ZaltaVex.Licensing.Core
 									case 1 :
 										if (AppDomain.CurrentDomain.DynamicDirectory == null)
 											continue;
-										path = Path.Combine(AppDomain.CurrentDomain.DynamicDirectory, String.Format( LicenseStrings.Get( 1477), Name));
+										path = Path.Combine(AppDomain.CurrentDomain.DynamicDirectory, String.Format( LicenseStrings.GetString( 1477), Name));
 										break;
 									case 2 :
-										path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), String.Format( LicenseStrings.Get( 1477), Name));
+										path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), String.Format( LicenseStrings.GetString( 1477), Name));
 										break;
 									case 3 :
-										path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), String.Format( LicenseStrings.Get( 1478), Name));
+										path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), String.Format( LicenseStrings.GetString( 1478), Name));
 										break;
 								}
 								using (var stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
@@ -190,7 +191,7 @@ namespace ZaltaVex.Licensing.Core
 							}
 						}
 						assembly = Assembly.LoadFile(path);
-						compiledType = assembly.GetType(String.Format( LicenseStrings.Get( 1479), typeof(ScriptValidationRule).Namespace, Name), false, true);
+						compiledType = assembly.GetType(String.Format( LicenseStrings.GetString( 1479), typeof(ScriptValidationRule).Namespace, Name), false, true);
 						if (compiledType != null)
 							return;
 						File.Delete(path);
@@ -199,16 +200,16 @@ namespace ZaltaVex.Licensing.Core
 					{
 					}
 				}
-				typeName = String.Format( LicenseStrings.Get( 1480), Name, (forSigning ? 0 : DateTime.Now.Ticks));
+				typeName = String.Format( LicenseStrings.GetString( 1480), Name, (forSigning ? 0 : DateTime.Now.Ticks));
 				unit = new CodeCompileUnit();
 				compiler = CreateProvider(unit, typeName).CreateCompiler();
-				parameters = new CompilerParameters(new string[] {LicenseStrings.Get( 1481), LicenseStrings.Get( 1482), typeof(ScriptValidationRule).Assembly.Location});
+				parameters = new CompilerParameters(new string[] {LicenseStrings.GetString( 1481), LicenseStrings.GetString( 1482), typeof(ScriptValidationRule).Assembly.Location});
 				parameters.GenerateInMemory = !cacheAssembly || !forSigning;
 				parameters.IncludeDebugInformation = false;
 				results = compiler.CompileAssemblyFromDom(parameters, unit);
 				if (results.Errors.HasErrors)
 				{
-					var error = new LicenseException(LicenseStrings.Get( 1483));
+					var error = new LicenseException(LicenseStrings.GetString( 1483));
 					var details = new System.Text.StringBuilder();
 					foreach (CompilerError compilerError in results.Errors)
 					{
@@ -218,7 +219,7 @@ namespace ZaltaVex.Licensing.Core
 					error.Details = details.ToString();
 					throw error;
 				}
-				compiledType = results.CompiledAssembly.GetType(String.Concat(typeof(ScriptValidationRule).Namespace, LicenseStrings.Get( 174), typeName), true, true);
+				compiledType = results.CompiledAssembly.GetType(String.Concat(typeof(ScriptValidationRule).Namespace, LicenseStrings.GetString( 174), typeName), true, true);
 			}
 		}
 		private CodeDomProvider CreateProvider(CodeCompileUnit unit, string typeName)
@@ -226,14 +227,14 @@ namespace ZaltaVex.Licensing.Core
 			CodeDomProvider provider = null;
 			var lang = language;
 			if (String.IsNullOrEmpty(lang))
-				lang = LicenseStrings.Get( 1484);
+				lang = LicenseStrings.GetString( 1484);
 			string upper = lang.ToUpper();
-			if (upper == LicenseStrings.Get( 1484) || upper == LicenseStrings.Get( 1485) || upper == LicenseStrings.Get( 1486))
+			if (upper == LicenseStrings.GetString( 1484) || upper == LicenseStrings.GetString( 1485) || upper == LicenseStrings.GetString( 1486))
 				provider = new Microsoft.CSharp.CSharpCodeProvider();
-			else if (upper == LicenseStrings.Get( 1487) || upper == LicenseStrings.Get( 1488) || upper == LicenseStrings.Get( 1489))
+			else if (upper == LicenseStrings.GetString( 1487) || upper == LicenseStrings.GetString( 1488) || upper == LicenseStrings.GetString( 1489))
 				provider = new Microsoft.VisualBasic.VBCodeProvider();
 			else
-				throw new LicenseException(LicenseStrings.Get( 1490));
+				throw new LicenseException(LicenseStrings.GetString( 1490));
 			var codeNamespace = new CodeNamespace(typeof(ScriptValidationRule).Namespace);
 			unit.Namespaces.Add(codeNamespace);
 			var declaration = new System.CodeDom.CodeTypeDeclaration(typeName);
@@ -242,11 +243,11 @@ namespace ZaltaVex.Licensing.Core
 			if (primaryCode != null)
 			{
 				method = new CodeMemberMethod();
-				method.Name = LicenseStrings.Get( 1491);
+				method.Name = LicenseStrings.GetString( 1491);
 				method.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseCallback), LicenseStrings.Get( 350)));
-				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(ScriptValidationRule), LicenseStrings.Get( 248)));
-				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseRecord), LicenseStrings.Get( 84)));
+				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseCallback), LicenseStrings.GetString( 350)));
+				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(ScriptValidationRule), LicenseStrings.GetString( 248)));
+				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseRecord), LicenseStrings.GetString( 84)));
 				method.Statements.Add(new CodeSnippetStatement(primaryCode));
 				method.ReturnType = new CodeTypeReference(typeof(LicenseStatus));
 				declaration.Members.Add(method);
@@ -254,11 +255,11 @@ namespace ZaltaVex.Licensing.Core
 			if (secondaryCode != null)
 			{
 				method = new CodeMemberMethod();
-				method.Name = LicenseStrings.Get( 1492);
+				method.Name = LicenseStrings.GetString( 1492);
 				method.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseCallback), LicenseStrings.Get( 350)));
-				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(ScriptValidationRule), LicenseStrings.Get( 248)));
-				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseRecord), LicenseStrings.Get( 84)));
+				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseCallback), LicenseStrings.GetString( 350)));
+				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(ScriptValidationRule), LicenseStrings.GetString( 248)));
+				method.Parameters.Add(new CodeParameterDeclarationExpression(typeof(LicenseRecord), LicenseStrings.GetString( 84)));
 				method.Statements.Add(new CodeSnippetStatement(secondaryCode));
 				method.ReturnType = new CodeTypeReference(typeof(LicenseStatus));
 				declaration.Members.Add(method);
@@ -269,11 +270,11 @@ namespace ZaltaVex.Licensing.Core
 		{
 			var comma = reference.IndexOf(',');
 			var dot = reference.LastIndexOf('.', comma);
-			var type = TypeNameHelper.ResolveType(String.Concat(reference.Substring(8, dot - 8), LicenseStrings.Get( 291), reference.Substring(comma + 1)), true);
+			var type = TypeNameHelper.ResolveType(String.Concat(reference.Substring(8, dot - 8), LicenseStrings.GetString( 291), reference.Substring(comma + 1)), true);
 		var methodName = reference.Substring(dot + 1, comma - dot - 1);
 		var method = type.GetMethod(methodName, BindingFlags.Public | BindingFlags.IgnoreCase | BindingFlags.Static);
 			if (method == null)
-				throw new LicenseException(LicenseStrings.Get( 1476));
+				throw new LicenseException(LicenseStrings.GetString( 1476));
 			return method;
 		}
 		
@@ -283,8 +284,8 @@ namespace ZaltaVex.Licensing.Core
 			secondaryCode = null;
 			dependencies.Clear();
 			compiledType = null;
-			cacheAssembly = reader.GetAttribute(LicenseStrings.Get( 1493)) == LicenseStrings.Get( 117);
-			language = reader.GetAttribute(LicenseStrings.Get( 1494));
+			cacheAssembly = reader.GetAttribute(LicenseStrings.GetString( 1493)) == LicenseStrings.GetString( 117);
+			language = reader.GetAttribute(LicenseStrings.GetString( 1494));
 			if (reader.IsEmptyElement)
 			{
 				reader.Read();
@@ -296,28 +297,28 @@ namespace ZaltaVex.Licensing.Core
 				if (reader.IsStartElement())
 				{
 					string name = reader.Name;
-					if (name == LicenseStrings.Get( 1491))
+					if (name == LicenseStrings.GetString( 1491))
 					{
 						reader.Read();
 						primaryCode = reader.ReadString();
 						reader.Read();
 					}
-					else if (name == LicenseStrings.Get( 1492))
+					else if (name == LicenseStrings.GetString( 1492))
 					{
 						reader.Read();
 						secondaryCode = reader.ReadString();
 						reader.Read();
 					}
-					else if (name == LicenseStrings.Get( 246))
+					else if (name == LicenseStrings.GetString( 246))
 					{
 						dependencies.ReadFrom(reader);
 					}
-					else if (name == LicenseStrings.Get( 248))
+					else if (name == LicenseStrings.GetString( 248))
 					{
 						if (!ReadChildLimit(reader))
 							return false;
 					}
-					else if (name == LicenseStrings.Get( 1495))
+					else if (name == LicenseStrings.GetString( 1495))
 					{
 						reader.Read();
 						embeddedAssembly = reader.ReadString();
@@ -340,24 +341,24 @@ namespace ZaltaVex.Licensing.Core
 		protected override bool WriteSettings(XmlWriter writer, SigningKey signing)
 		{
 			if (language != null)
-				writer.WriteAttributeString(LicenseStrings.Get( 1494), language);
+				writer.WriteAttributeString(LicenseStrings.GetString( 1494), language);
 			if (cacheAssembly)
-				writer.WriteAttributeString(LicenseStrings.Get( 1493), LicenseStrings.Get( 117));
+				writer.WriteAttributeString(LicenseStrings.GetString( 1493), LicenseStrings.GetString( 117));
 			if (primaryCode != null)
 			{
-				writer.WriteStartElement(LicenseStrings.Get( 1491));
+				writer.WriteStartElement(LicenseStrings.GetString( 1491));
 				writer.WriteCData(primaryCode);
 				writer.WriteEndElement();
 			}
 			if (secondaryCode != null)
 			{
-				writer.WriteStartElement(LicenseStrings.Get( 1492));
+				writer.WriteStartElement(LicenseStrings.GetString( 1492));
 				writer.WriteCData(secondaryCode);
 				writer.WriteEndElement();
 			}
 			if (dependencies.Count > 0)
 			{
-				dependencies.WriteTo(writer, LicenseStrings.Get( 246));
+				dependencies.WriteTo(writer, LicenseStrings.GetString( 246));
 			}
 			if (cacheAssembly)
 			{
@@ -372,7 +373,7 @@ namespace ZaltaVex.Licensing.Core
 						embeddedAssembly = Convert.ToBase64String(bytes);
 					}
 				}
-				writer.WriteStartElement(LicenseStrings.Get( 1495));
+				writer.WriteStartElement(LicenseStrings.GetString( 1495));
 				writer.WriteString(embeddedAssembly);
 				writer.WriteEndElement();
 			}

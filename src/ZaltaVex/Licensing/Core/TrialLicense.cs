@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.ComponentModel;
 using System.Collections.Generic;
+using ZaltaVex.Licensing.v5;
 
 namespace ZaltaVex.Licensing.Core
 {
@@ -19,9 +20,9 @@ namespace ZaltaVex.Licensing.Core
 		static TrialLicense()
 		{
 			names = new List<string>();
-			names.Add(LicenseStrings.Get( 1305));
-			names.Add(LicenseStrings.Get( 1306));
-			names.Add(LicenseStrings.Get( 1307));
+			names.Add(LicenseStrings.GetString( 1305));
+			names.Add(LicenseStrings.GetString( 1306));
+			names.Add(LicenseStrings.GetString( 1307));
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Obsolete("Use the Disconnected substate instead.")]
@@ -32,11 +33,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (legacyState != value)
 				{
 					legacyState = value;
-					OnPropertyChanged(LicenseStrings.Get( 1318));
+					OnPropertyChanged(LicenseStrings.GetString( 1318));
 				}
 			}
 		}
@@ -49,11 +50,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (expiryDate != value)
 				{
 					expiryDate = value;
-					OnPropertyChanged(LicenseStrings.Get( 1319));
+					OnPropertyChanged(LicenseStrings.GetString( 1319));
 				}
 			}
 		}
@@ -65,11 +66,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (gracePeriod != value)
 				{
 					gracePeriod = value;
-					OnPropertyChanged(LicenseStrings.Get( 1320));
+					OnPropertyChanged(LicenseStrings.GetString( 1320));
 				}
 			}
 		}
@@ -78,7 +79,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return Localization.Localize(LicenseStrings.Get( 1321));
+				return Localization.Localize(LicenseStrings.GetString( 1321));
 			}
 		}
 		
@@ -94,7 +95,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return defaultName ?? LicenseStrings.Get( 1307);
+				return defaultName ?? LicenseStrings.GetString( 1307);
 			}
 		}
 		
@@ -105,11 +106,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (isEnabled != value)
 				{
 					isEnabled = value;
-					OnPropertyChanged(LicenseStrings.Get( 1322));
+					OnPropertyChanged(LicenseStrings.GetString( 1322));
 				}
 			}
 		}
@@ -118,7 +119,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			get
 			{
-				return LicenseStrings.Get( 1323);
+				return LicenseStrings.GetString( 1323);
 			}
 		}
 		
@@ -129,11 +130,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (retryCount != value)
 				{
 					retryCount = value;
-					OnPropertyChanged(LicenseStrings.Get( 1126));
+					OnPropertyChanged(LicenseStrings.GetString( 1126));
 				}
 			}
 		}
@@ -153,11 +154,11 @@ namespace ZaltaVex.Licensing.Core
 			}
 			set
 			{
-				AssertNotLocked();
+				AssertNotReadOnly();
 				if (token != value)
 				{
 					token = value;
-					OnPropertyChanged(LicenseStrings.Get( 1324));
+					OnPropertyChanged(LicenseStrings.GetString( 1324));
 				}
 			}
 		}
@@ -196,31 +197,31 @@ namespace ZaltaVex.Licensing.Core
 			if (status == LicenseStatus.Deferred)
 				return status;
 			if (status == LicenseStatus.Valid)
-				defaultName = LicenseStrings.Get( 1305);
+				defaultName = LicenseStrings.GetString( 1305);
 			return status;
 		}
 		
 		protected override bool WriteSettings(XmlWriter writer, SigningKey signing)
 		{
-			base.WriteXml(writer, signing);
+			base.WriteSettings(writer, signing);
 			if (legacyState != 0)
-				writer.WriteAttributeString(LicenseStrings.Get( 1311), legacyState.ToString());
+				writer.WriteAttributeString(LicenseStrings.GetString( 1311), legacyState.ToString());
 			if (isEnabled)
 			{
-				writer.WriteAttributeString(LicenseStrings.Get( 1312), LicenseStrings.Get( 117));
+				writer.WriteAttributeString(LicenseStrings.GetString( 1312), LicenseStrings.GetString( 117));
 				if (gracePeriod != 24)
-					writer.WriteAttributeString(LicenseStrings.Get( 1313), gracePeriod.ToString());
+					writer.WriteAttributeString(LicenseStrings.GetString( 1313), gracePeriod.ToString());
 				if (token != null)
-					writer.WriteAttributeString(LicenseStrings.Get( 1315), token);
+					writer.WriteAttributeString(LicenseStrings.GetString( 1315), token);
 				if (expiryDate != DateTime.MinValue)
-					writer.WriteAttributeString(LicenseStrings.Get( 1314), HostDetector.FormatValue(expiryDate));
+					writer.WriteAttributeString(LicenseStrings.GetString( 1314), HostDetector.FormatValue(expiryDate));
 			}
 			if (retryCount > 0)
-				writer.WriteAttributeString(LicenseStrings.Get( 1072), retryCount.ToString());
+				writer.WriteAttributeString(LicenseStrings.GetString( 1072), retryCount.ToString());
 			foreach (string uri in uris)
 			{
-				writer.WriteStartElement(LicenseStrings.Get( 1076));
-				writer.WriteAttributeString(LicenseStrings.Get( 115), uri);
+				writer.WriteStartElement(LicenseStrings.GetString( 1076));
+				writer.WriteAttributeString(LicenseStrings.GetString( 115), uri);
 				writer.WriteEndElement();
 			}
 			return true;
@@ -228,11 +229,11 @@ namespace ZaltaVex.Licensing.Core
 		
 		private void OnUrisChanged(object sender, CollectionChangedArgs2 e)
 		{
-			OnCollectionChanged(sender, LicenseStrings.Get( 1035), e);
+			OnCollectionChanged(sender, LicenseStrings.GetString( 1035), e);
 		}
 		private void OnRefreshed(object sender, EventArgs e)
 		{
-			RaiseChanged(LicenseStrings.Get( 1309), System.DateTime.Now.Ticks);
+			RaiseChanged(LicenseStrings.GetString( 1309), System.DateTime.Now.Ticks);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using ZaltaVex.Licensing.v5;
 
 namespace ZaltaVex.Licensing.Core
 {
@@ -13,7 +14,7 @@ namespace ZaltaVex.Licensing.Core
     {
       get
       {
-        return Localization.Localize(LicenseStrings.Get( 1206));
+        return Localization.Localize(LicenseStrings.GetString( 1206));
       }
     }
     
@@ -21,15 +22,15 @@ namespace ZaltaVex.Licensing.Core
     {
       get
       {
-        return LicenseStrings.Get( 1207);
+        return LicenseStrings.GetString( 1207);
       }
     }
     
-    public override LicenseStatus ValidateLicense(LicenseCallback context)
+    public override LicenseStatus Validate(LicenseCallback context)
     {
       if (IsEntryAssemblyAllowed( context))
-      return base.ValidateLicense( context);
-      return context.ReportError( LicenseStrings.Get( 1205), this, null, ErrorSeverity.Low);
+      return base.Validate( context);
+      return context.ReportError( LicenseStrings.GetString( 1205), this, null, ErrorSeverity.Low);
     }
     public override ValidationStatus CheckStatus(LicenseCallback context)
     {

@@ -16,13 +16,12 @@ namespace ZaltaVex.Licensing.Core
 
 		static LicenseSession()
 		{
-			Bootstrapper.rp();
-			LicenseResources.ComRegistrar.tl();
+			Bootstrapper.EnsureInitialized();
 		}
 
 		internal LicenseSession(LicenseLimit limit)
 		{
-			Bootstrapper.rp();
+			Bootstrapper.EnsureInitialized();
 			CurrentLimit = limit;
 			// Capacity is read from the limit only when a limit is assigned, here or in SetLimit.
 			// It is not refreshed otherwise.
@@ -96,11 +95,12 @@ namespace ZaltaVex.Licensing.Core
 			// Both fields are set together so that Capacity always matches the current limit.
 			CurrentLimit = limit;
 			LimitCapacity = limit.__n62b218a7a977a3c8cf4c5654();
+			OnChanged(EventArgs.Empty);
 		}
 
 		public LicenseRecord Resolve(object instance, Type type, LicenseOptions options)
 		{
-			return LicenseFactory.cbm((LicenseContext)CurrentLimit, LicenseStrings.tk(649), instance, type, options, (LicenseCallback)null);
+			return LicenseFactory.cbm((LicenseContext)CurrentLimit, LicenseStrings.GetString(649), instance, type, options, (LicenseCallback)null);
 		}
 	}
 
@@ -112,8 +112,7 @@ namespace ZaltaVex.Licensing.Core
 
 		static CollectionChangedArgs2()
 		{
-			Bootstrapper.rn();
-			LicenseResources.ComRegistrar.tl();
+			Bootstrapper.EnsureInitialized();
 		}
 
 		/// <summary>
@@ -122,12 +121,12 @@ namespace ZaltaVex.Licensing.Core
 		/// </summary>
 		public CollectionChangedArgs2()
 		{
-			Bootstrapper.rp();
+			Bootstrapper.EnsureInitialized();
 		}
 
 		public CollectionChangedArgs2(CollectionChangeAction action, object element)
 		{
-			Bootstrapper.rp();
+			Bootstrapper.EnsureInitialized();
 			ElementValue = element;
 			ChangeAction = action;
 		}

@@ -9,6 +9,7 @@ using System.ComponentModel.Design;
 using System.Reflection;
 using System.Resources;
 using ZaltaVex.Licensing.v5;
+using ZaltaVex.Licensing.Core;
 using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 using System.Drawing.Design;
@@ -30,7 +31,7 @@ namespace ZaltaVex.Licensing.v5 {
 			AssemblyNameList.Changed += new CollectionChangeHandler(OnNamesChanged);
 		}
 
-		void OnNamesChanged(object sender, CollectionChangeArgs e) {
+		void OnNamesChanged(object sender, CollectionChangedArgs2 e) {
 			this.OnCollectionChanged(sender, "Names", e);
 		}
 
@@ -44,7 +45,7 @@ namespace ZaltaVex.Licensing.v5 {
 				AssertNotReadOnly();
 				if (KnownNamesFlag != value) {
 					KnownNamesFlag = value;
-					OnChanged("IncludeNameWildcards");
+					OnPropertyChanged("IncludeNameWildcards");
 				}
 			}
 		}
@@ -53,7 +54,7 @@ namespace ZaltaVex.Licensing.v5 {
 		/// Design time always passes; at run time an empty name list or a missing entry assembly
 		/// never passes.
 		/// </summary>
-		protected bool IsEntryAssemblyAllowed(ImageResolveContext context) {
+		protected bool IsEntryAssemblyAllowed(LicenseCallback context) {
 			if ( context.UsageMode == LicenseUsageMode.Designtime )
 				return true;
 
@@ -102,7 +103,7 @@ namespace ZaltaVex.Licensing.v5 {
     		return false;
 		}
 
-		protected override bool ReadXml(System.Xml.XmlReader reader) {
+		protected override bool ReadSettings(System.Xml.XmlReader reader) {
 			// The attribute is written only as "0", so absence means the known host names stay
 			// accepted.
 			KnownNamesFlag = reader.GetAttribute("wildcards") != "0";
@@ -126,7 +127,7 @@ namespace ZaltaVex.Licensing.v5 {
 						break;
 
 					case "File":
-						if ( !this.ReadChildElement(reader) )
+						if ( !this.ReadChildLimit(reader) )
 							return false;
 						break;
 
@@ -143,7 +144,7 @@ namespace ZaltaVex.Licensing.v5 {
 			return true;
 		}
 
-		protected override bool WriteXml(System.Xml.XmlWriter writer, SigningKey signing) {
+		protected override bool WriteSettings(System.Xml.XmlWriter writer, SigningKey signing) {
 			if ( ! KnownNamesFlag )
 				writer.WriteAttributeString("wildcards", "0");
 			AssemblyNameList.WriteXml(writer, null, "Name", "name");

@@ -19,7 +19,7 @@ namespace ZaltaVex.Licensing.v5 {
 		internal bool EnabledFlag;
 		internal bool ActivatedFlag;
 
-		protected internal abstract LicenseStatus EvaluateStatus(ImageResolveContext context);
+		protected internal abstract LicenseStatus EvaluateStatus(LicenseCallback context);
 		
 		protected LicenseFlagsBase()
 		{
@@ -33,7 +33,7 @@ namespace ZaltaVex.Licensing.v5 {
 				AssertNotReadOnly();
 				if (EnabledFlag != value) {
 					EnabledFlag = value;
-					OnChanged("AutoDeactivation");
+					OnPropertyChanged("AutoDeactivation");
 				}
 			}
 		}
@@ -44,7 +44,7 @@ namespace ZaltaVex.Licensing.v5 {
 				AssertNotReadOnly();
 				if (ActivatedFlag != value) {
 					ActivatedFlag = value;
-					OnChanged("BuyCredits");
+					OnPropertyChanged("BuyCredits");
 				}
 			}
 		}
@@ -53,7 +53,7 @@ namespace ZaltaVex.Licensing.v5 {
 		/// Attributes are written only for true values; ReadXml treats a missing attribute as
 		/// false, so the round trip is preserved.
 		/// </summary>
-		protected override bool WriteXml(System.Xml.XmlWriter writer, SigningKey signing) {
+		protected override bool WriteSettings(System.Xml.XmlWriter writer, SigningKey signing) {
 			if ( EnabledFlag )
 				writer.WriteAttributeString("auto_deactivation", "1");
 			if ( ActivatedFlag )
@@ -62,14 +62,14 @@ namespace ZaltaVex.Licensing.v5 {
 			return true;
 		}
 
-		protected override bool ReadXml(System.Xml.XmlReader reader) {
+		protected override bool ReadSettings(System.Xml.XmlReader reader) {
 			// Any value other than exactly "1", including a missing attribute, reads as false.
 			EnabledFlag = reader.GetAttribute("auto_deactivation") == "1";
 			ActivatedFlag = reader.GetAttribute("buy_credits") == "1";
 			return true;
 		}
 
-		protected virtual LicenseStatus GetDefaultStatus(ImageResolveContext context) {
+		protected virtual LicenseStatus GetDefaultStatus(LicenseCallback context) {
 			return LicenseStatus.Continue;
 		}
 	}

@@ -33,8 +33,7 @@ namespace ZaltaVex.Licensing.v5 {
 		}
 
 		/// <summary>
-		/// The caller does not wait for the new thread, so Error is read before Run may have
-		/// finished.
+		/// Runs m on a new thread and waits for it; an exception it throws is thrown again here.
 		/// </summary>
 		public static void InvokeOnNewThread(MethodInvoker m) {
 			ThreadInvoker x = new ThreadInvoker ();
@@ -42,6 +41,7 @@ namespace ZaltaVex.Licensing.v5 {
 			x.Error = null;
 			System.Threading.Thread ct = new System.Threading.Thread (new System.Threading.ThreadStart (x.Run));
 			ct.Start ();
+			ct.Join ();
 			if ( x.Error != null )
 				throw x.Error;
 		}

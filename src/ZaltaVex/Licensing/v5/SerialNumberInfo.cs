@@ -42,7 +42,7 @@ namespace ZaltaVex.Licensing.v5
 			_flagNames = new StringCollection();
 			_owner = owner; 
 			_license = owner as License;
-			_flagNames.Changed += new CollectionChangeHandler(SetChanged);
+			_flagNames.Changed += delegate { SetChanged("FlagNames"); };
 		}
 
 		event ChangedEventHandler IReadOnlyNotifier.Changed
@@ -227,7 +227,7 @@ namespace ZaltaVex.Licensing.v5
 		void CheckSetProperty()
 		{
 			if (_license != null)
-				_license.CheckSetProperty();
+				_license.AssertNotReadOnly();
 			else if (_isReadOnly == true)
 				throw new LicenseException(LocalizedMessages.SerialConfigPropertyError);
 		}

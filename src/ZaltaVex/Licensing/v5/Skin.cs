@@ -317,7 +317,7 @@ namespace ZaltaVex.Licensing.v5
 
 		public bool WriteXml(XmlWriter writer, SigningKey signing)
 		{
-			ArgumentChecks.CheckNotNull(writer, "writer");
+			ArgumentChecks.AssertNotNull(writer, "writer");
 
 			// Writes nothing and returns false when every value, including the shadow, is at its
 			// default.
@@ -414,7 +414,7 @@ namespace ZaltaVex.Licensing.v5
 
 		public bool ReadXml(XmlReader reader)
 		{
-			ArgumentChecks.CheckNotNull(reader, "reader");
+			ArgumentChecks.AssertNotNull(reader, "reader");
 
 			// Returns false without moving the reader when it is not positioned on an Appearance
 			// element.

@@ -12,7 +12,7 @@ namespace ZaltaVex.Licensing.v5 {
             SetStyle((System.Windows.Forms.ControlStyles.ResizeRedraw | System.Windows.Forms.ControlStyles.SupportsTransparentBackColor), true);
         }
         static SkinnedPanel() {
-            _defaultSkin = LicenseImages.fru as System.Drawing.Bitmap;
+            _defaultSkin = LicenseImages.EmbeddedImage01 as System.Drawing.Bitmap;
         }
         /// <summary>
         /// Skin image for the panel

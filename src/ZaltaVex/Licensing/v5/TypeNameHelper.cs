@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.Reflection;
+using ZaltaVex.Licensing.Core;
 
 namespace ZaltaVex.Licensing.v5 {
 	sealed class TypeNameHelper {
@@ -117,7 +118,7 @@ namespace ZaltaVex.Licensing.v5 {
 			return ResolveType (sType, bThrow, null);
 		}
 
-		public static VersionInfo GetFileVersion(Assembly asm) {
+		public static ProductVersion GetFileVersion(Assembly asm) {
 
 			ArgumentChecks.AssertNotNull(asm, "Assembly");
 
@@ -126,16 +127,16 @@ namespace ZaltaVex.Licensing.v5 {
 		   AssemblyFileVersionAttribute afv = Attribute.GetCustomAttribute(asm, typeof(AssemblyFileVersionAttribute), true) as AssemblyFileVersionAttribute;
 
 		   if ( afv != null )
-		      return new VersionInfo(afv.Version);
+		      return new ProductVersion(afv.Version);
 
 		   try {
 		      return GetVersionFromFile(asm);
 		   } catch {
 		   }
-		   return new VersionInfo(new Version());
+		   return new ProductVersion(new Version());
 	    }
 
-		private static VersionInfo GetVersionFromFile(Assembly a) {
+		private static ProductVersion GetVersionFromFile(Assembly a) {
 
 		   System.Diagnostics.FileVersionInfo fvi = null;
 
@@ -146,10 +147,10 @@ namespace ZaltaVex.Licensing.v5 {
 			 && String.Compare ("file:", 0, a.CodeBase, 0, 4, true, System.Globalization.CultureInfo.InvariantCulture) == 0) {
 		      fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo (new System.Uri (a.CodeBase).LocalPath);
 		      if ( fvi != null )
-		         return new VersionInfo(fvi.FileVersion);
+		         return new ProductVersion(fvi.FileVersion);
 		   }
 
-		   return new VersionInfo(a.GetName ().Version.ToString ());
+		   return new ProductVersion(a.GetName ().Version.ToString ());
 		}		
 	}
 }

@@ -12,22 +12,20 @@ internal string BasePath;
 
 public StoragePathProvider()
 {
-Bootstrapper.rp();
+Bootstrapper.EnsureInitialized();
 if (HostDetector.fuq)
 {
-this.BasePath = System.Web.HttpContext.Current.Request.MapPath(StringResources.tk(40));
+this.StoragePath = System.Web.HttpContext.Current.Request.MapPath(LicenseStrings.GetString(40));
 }
 else
 {
-this.StoragePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), StringResources.tk(41));
+this.StoragePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), LicenseStrings.GetString(41));
 }
 }
 
 static StoragePathProvider()
 {
-Bootstrapper.rr();
-Initializers.StartupTasks.ts();
-Initializers.PlatformInitializer.tl();
+Bootstrapper.EnsureInitialized();
 }
 
 public static StoragePathProvider Current

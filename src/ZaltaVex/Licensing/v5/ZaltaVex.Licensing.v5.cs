@@ -56,7 +56,7 @@ namespace ZaltaVex.Licensing.v5 {
         /// </summary>
         private LicenseImages() {
             // Runs first, and is the only step the constructor takes.
-            Bootstrapper.rn();
+            Bootstrapper.EnsureInitialized();
         }
         
     }

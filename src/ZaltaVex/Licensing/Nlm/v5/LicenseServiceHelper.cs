@@ -14,7 +14,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
                 throw new ArgumentNullException("address");
             
             string scheme = address.Scheme;
-            if (scheme == "http" || scheme == StringResources.GetString(1374))
+            if (scheme == "http" || scheme == LicenseStrings.GetString(1374))
             {
                 var w6 = new BasicHttpBinding();
                 w6.Security.Mode = BasicHttpSecurityMode.None;
@@ -76,10 +76,10 @@ namespace ZaltaVex.Licensing.Nlm.v5
                     scheme = "net.pipe";
                     break;
                 case LMProvider.HTTPS:
-                    scheme = StringResources.GetString(1910);
+                    scheme = LicenseStrings.GetString(1910);
                     break;
                 case LMProvider.Custom:
-                    scheme = StringResources.GetString(1911);
+                    scheme = LicenseStrings.GetString(1911);
                     break;
                 default:
                     scheme = "http";

@@ -24,6 +24,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
 		        case "HttpLicenseProvider":
 		            return new HttpLicenseProvider();
 		        case "NPipeLicenseProvider":
+		        case "NamedPipeLicenseProvider":
 		            return new NamedPipeLicenseProvider();
 		    }
 		    return null;

@@ -1,0 +1,59 @@
+// PLACEHOLDER: compile-only declarations, to be replaced by the dialog/skin/localization work.
+using System;
+using System.Windows.Forms;
+
+namespace ZaltaVex.Licensing.Core
+{
+	internal class BaseDialog : Form
+	{
+		public BaseDialog(LicenseLimit limit) { }
+		protected internal virtual void ApplyState(bool safeToChange) { }
+		protected internal virtual void RefreshView() { }
+		protected void CloseDialog(DialogResult result) { }
+		protected void ResetDialog() { }
+		protected DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) { return DialogResult.OK; }
+	}
+	internal class ContainerPanelBase : Panel
+	{
+		public ContainerPanelBase(LicenseBase owner) { }
+		protected internal virtual void InitializeLayout() { }
+	}
+	internal static class ClipboardHelper { public static void SetData(string format, object data) { } }
+	internal static class TextFormatter { public static string Format(string pattern, object format, string[] values) { return null; } }
+	internal partial class LicenseLimit { public static object RequestFormat; }
+	internal partial class LicenseInfoForm
+	{
+		TextBox textBox1, textBox5, txtFirstName; ComboBox comboBox1;
+		void InitializeComponent() { }
+		void SetupSerial() { }
+	}
+	internal sealed partial class ResourceLocalizer
+	{
+		public string LookupResourceString(string text, bool replace, object[] param) { return text; }
+	}
+}
+namespace ZaltaVex.Licensing.v5
+{
+	class ThemeLabel : Label { }
+	class BufferedPanel : Panel { }
+	enum EdgeScaling { Stretch = 0 }
+	interface ISettingsWritable { }
+	static class ColorFormatter
+	{
+		public static string ToString(System.Drawing.Color color) { return null; }
+		public static System.Drawing.Color FromString(string text) { return default(System.Drawing.Color); }
+	}
+	class DropShadow
+	{
+		public event EventHandler Changed;
+		public bool HasChanges() { return Changed == null; }
+		public void Reset() { }
+		public bool Write(System.Xml.XmlWriter writer, SigningKey signing) { return false; }
+		public bool Read(System.Xml.XmlReader reader) { return false; }
+	}
+	sealed partial class SkinnedButton
+	{
+		void OnDefaultSkinChanged() { }
+		void OnSkinChanged(object sender, EventArgs e) { }
+	}
+}
