@@ -521,6 +521,12 @@ namespace _5dchart
             }
         }
 
+        // Places the labels for the starting camera once the viewport is shown.
+        private void OnViewport3DLoaded(object sender, RoutedEventArgs e)
+        {
+            viewport3D_CameraChanged(sender, e);
+        }
+
         public void DecreaseBubbleSize(object sender, RoutedEventArgs e)
         {
             Trace.WriteLine(DateTime.Now + " - ChartEngine.DecreaseBubbleSize");

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
+using Chart5D;
 
 namespace _5dchart
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Chart5D;
 
 namespace _5dchart
 {
@@ -108,6 +109,40 @@ namespace _5dchart
 			// is built.
 			bubbles_full_table = new List<BubblesFullTable>();
 			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Renders chartUC1. With width 0 it is taken as it is on screen, for the clipboard. Any
+		/// other width is the legend's width in pixels: the chart is laid out at
+		/// chartEngine.Resolution with a legend that wide, for the JPEG, then laid out again as
+		/// it was.
+		/// </summary>
+		public System.Windows.Media.Imaging.RenderTargetBitmap CreateBitmap(int width)
+		{
+			System.Windows.Size screenSize = chartUC1.RenderSize;
+			double legendWidth = chartEngine.Legend == null ? 0 : chartEngine.Legend.MaxWidth;
+			if (width > 0)
+			{
+				string[] resolution = chartEngine.Resolution.Split('x');
+				LayOutChart(new System.Windows.Size(int.Parse(resolution[0]), int.Parse(resolution[1])), width);
+			}
+			var bitmap = new System.Windows.Media.Imaging.RenderTargetBitmap((int)chartUC1.RenderSize.Width, (int)chartUC1.RenderSize.Height, 96, 96, System.Windows.Media.PixelFormats.Pbgra32);
+			bitmap.Render(chartUC1);
+			if (width > 0)
+			{
+				LayOutChart(screenSize, legendWidth);
+			}
+			return bitmap;
+		}
+
+		private void LayOutChart(System.Windows.Size size, double legendWidth)
+		{
+			if (chartEngine.Legend != null)
+			{
+				chartEngine.Legend.MaxWidth = legendWidth;
+			}
+			chartUC1.Measure(size);
+			chartUC1.Arrange(new System.Windows.Rect(size));
 		}
 
 		private void resolutionDropDownButton_SelectionChanged(object a, System.Windows.RoutedEventArgs b)

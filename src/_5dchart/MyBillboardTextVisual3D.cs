@@ -1,0 +1,8 @@
+using HelixToolkit.Wpf;
+
+namespace _5dchart
+{
+    public class MyBillboardTextVisual3D : BillboardTextVisual3D
+    {
+    }
+}
