@@ -112,6 +112,44 @@ namespace _5dchart
 		}
 
 		/// <summary>
+		/// Builds the chart from the fields above. The host calls it once, after filling them.
+		/// </summary>
+		public void CreateChart()
+		{
+			chartEngine = new ChartEngine(IsEvaluation);
+			chartEngine.Background = background_color;
+			chartEngine.XAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(1, 0, 0), x_axis_name, x_axis_min, x_axis_max, x_axis_crosspoint, x_axis_length_factor, x_axis_color, x_scale_marks, x_axis_text_color, x_axis_text_size, x_show_axis_name, x_show_unit_marks, x_show_unit_labels);
+			chartEngine.YAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), y_axis_name, y_axis_min, y_axis_max, y_axis_crosspoint, y_axis_length_factor, y_axis_color, y_scale_marks, y_axis_text_color, y_axis_text_size, y_show_axis_name, y_show_unit_marks, y_show_unit_labels);
+			chartEngine.ZAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 0, 1), z_axis_name, z_axis_min, z_axis_max, z_axis_crosspoint, z_axis_length_factor, z_axis_color, z_scale_marks, z_axis_text_color, z_axis_text_size, z_show_axis_name, z_show_unit_marks, z_show_unit_labels);
+			chartEngine.SAxis = new SizeAxis { AxisName = s_name, Scale = s_scale, Type = (SizeAxisType)s_type };
+			chartEngine.AddBubbles(bubbles_full_table);
+
+			// The first column holds the buttons. The viewport fills the second, under
+			// SecondPanel, whose canvas then shares the viewport's origin for the hover tooltip.
+			// The legend lies over the viewport's right edge.
+			chartUC1.FirstColumn.Width = System.Windows.GridLength.Auto;
+			chartUC1.RootGrid.Children.Insert(0, chartEngine.Viewport3D);
+			System.Windows.Controls.Grid.SetColumn(chartEngine.Viewport3D, 1);
+			if (show_legend)
+			{
+				chartEngine.AddLegend(legend_colors, legend_numbers, legend_text_color, legend_text_size);
+				chartEngine.Legend.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+				chartUC1.RootGrid.Children.Insert(1, chartEngine.Legend);
+				System.Windows.Controls.Grid.SetColumn(chartEngine.Legend, 1);
+			}
+
+			var screenshotButton = new System.Windows.Controls.Button { Content = "Screenshot" };
+			screenshotButton.Click += MakeScreenshotToClipboard;
+			chartUC1.FirstPanel.Children.Add(screenshotButton);
+			var resolutionListBox = new System.Windows.Controls.ListBox { Items = { "480x360", "800x600", "1600x1200" } };
+			resolutionListBox.SelectionChanged += resolutionListBox_SelectionChanged;
+			var resolutionDropDownButton = new Xceed.Wpf.Toolkit.DropDownButton { Content = "JPEG", DropDownContent = resolutionListBox };
+			resolutionDropDownButton.Opened += resolutionDropDownButton_SelectionChanged;
+			chartUC1.FirstPanel.Children.Add(resolutionDropDownButton);
+			chartUC1.MouseMove += chartUC1_MouseMove;
+		}
+
+		/// <summary>
 		/// Renders chartUC1. With width 0 it is taken as it is on screen, for the clipboard. Any
 		/// other width is the legend's width in pixels: the chart is laid out at
 		/// chartEngine.Resolution with a legend that wide, for the JPEG, then laid out again as
