@@ -1216,20 +1216,25 @@ namespace _5dchart
         }
 
         /// <summary>
-        /// This is the sort key for the XY pass. It always uses the linear radius formula, even
-        /// when the size type is Volume.
+        /// This is the sort key for the XY pass: the footprint the pass draws, in either size type.
         /// </summary>
         private double getBubbleSize(BubblesFullTable row)
         {
-            return row.b_s * this.SAxis.Scale * row.b_xy_projection;
+            return getFootprint(row) * row.b_xy_projection;
         }
         private double getBubbleSizeXZ(BubblesFullTable row)
         {
-            return row.b_s * this.SAxis.Scale * row.b_xz_projection;
+            return getFootprint(row) * row.b_xz_projection;
         }
         private double getBubbleSizeYZ(BubblesFullTable row)
         {
-            return row.b_s * this.SAxis.Scale * row.b_yz_projection;
+            return getFootprint(row) * row.b_yz_projection;
+        }
+        private double getFootprint(BubblesFullTable row)
+        {
+            if (this.SAxis.Type == SizeAxisType.Volume)
+                return Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3);
+            return row.b_s * this.SAxis.Scale;
         }
 
     }
