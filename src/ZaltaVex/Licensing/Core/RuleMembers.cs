@@ -10,6 +10,12 @@ namespace ZaltaVex.Licensing.Core
 		internal StringCollection items;
 		internal FlagSet flags;
 
+		protected internal override void MakeReadOnly()
+		{
+			base.MakeReadOnly();
+			items.MakeReadOnly();
+		}
+
 		/// <summary>
 		/// The platform the code runs on.
 		/// </summary>

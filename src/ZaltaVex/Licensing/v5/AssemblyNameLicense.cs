@@ -144,6 +144,10 @@ namespace ZaltaVex.Licensing.v5 {
 			return true;
 		}
 
+		protected override string ChildElementName {
+			get { return "File"; }
+		}
+
 		protected override bool WriteSettings(System.Xml.XmlWriter writer, SigningKey signing) {
 			if ( ! KnownNamesFlag )
 				writer.WriteAttributeString("wildcards", "0");
