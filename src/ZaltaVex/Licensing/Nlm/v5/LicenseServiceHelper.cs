@@ -89,7 +89,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
                 port = 80;
             if (address == null || address.Length == 0)
                 address = "*";
-            return new Uri(string.Format("{2}://{0}:{1}/nlm/", address, port, scheme));
+            return new Uri(string.Format(provider == LMProvider.NPipe ? "{2}://{0}/nlm/" : "{2}://{0}:{1}/nlm/", address, port, scheme));
         }
     }
 }
