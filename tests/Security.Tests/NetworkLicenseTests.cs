@@ -97,6 +97,14 @@ namespace Security.Tests
 			Assert.Equal(LicenseStatus.Failed, trial.Execute(context, false, null));
 			Assert.StartsWith("The licence server did not confirm the trial.", Assert.Single(context.Errors));
 			Assert.Equal("refused GET /trial?token=a%20b", server.NextLine());
+
+			bool calledBack = false;
+			ZaltaVex.Licensing.Core.AsyncOperation operation = trial.BeginExecute(context, false, delegate { calledBack = true; });
+			Assert.Equal(LicenseStatus.Failed, operation.Status);
+			Assert.Equal("refused GET /trial?token=a%20b", server.NextLine());
+			Assert.True(operation.IsCompleted);
+			System.Threading.SpinWait.SpinUntil(() => calledBack, 5000);
+			Assert.True(calledBack);
 		}
 
 		[Theory]
