@@ -32,28 +32,3 @@ namespace ZaltaVex.Licensing.Core
 		public string LookupResourceString(string text, bool replace, object[] param) { return text; }
 	}
 }
-namespace ZaltaVex.Licensing.v5
-{
-	class ThemeLabel : Label { }
-	class BufferedPanel : Panel { }
-	enum EdgeScaling { Stretch = 0 }
-	interface ISettingsWritable { }
-	static class ColorFormatter
-	{
-		public static string ToString(System.Drawing.Color color) { return null; }
-		public static System.Drawing.Color FromString(string text) { return default(System.Drawing.Color); }
-	}
-	class DropShadow
-	{
-		public event EventHandler Changed;
-		public bool HasChanges() { return Changed == null; }
-		public void Reset() { }
-		public bool Write(System.Xml.XmlWriter writer, SigningKey signing) { return false; }
-		public bool Read(System.Xml.XmlReader reader) { return false; }
-	}
-	sealed partial class SkinnedButton
-	{
-		void OnDefaultSkinChanged() { }
-		void OnSkinChanged(object sender, EventArgs e) { }
-	}
-}

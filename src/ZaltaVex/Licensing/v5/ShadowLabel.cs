@@ -58,6 +58,13 @@ namespace ZaltaVex.Licensing.v5
 			}
 		}
 
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			// The shadow goes first, so the text is drawn over it.
+			_dropShadow.DrawText(e.Graphics, Text, Font, TextBounds.Location);
+			base.OnPaint(e);
+		}
+
 		void OnShadowChanged(object sender, EventArgs e)
 		{ 
 			this.Invalidate();

@@ -355,7 +355,7 @@ namespace ZaltaVex.Licensing.v5
 					writer.WriteAttributeString("DownTextDeltaX", XmlConvert.ToString(this._downTextDeltaX));
 				if (this._downTextDeltaY != 1)
 					writer.WriteAttributeString("DownTextDeltaY", XmlConvert.ToString(this._downTextDeltaY));
-				if (this._imageEncoding != null || this._imageUrl != null)
+				if (this._image != null || this._imageUrl != null)
 				{ 
 					writer.WriteStartElement("BackgroundImage");
 					// A URL takes precedence over embedded data. Otherwise the image is encoded as
@@ -405,7 +405,7 @@ namespace ZaltaVex.Licensing.v5
 				|| this._textOffsetY != 0 
 				|| this._downTextDeltaX != 1 
 				|| this._downTextDeltaY != 1
-				|| _imageEncoding != null || _imageUrl != null)
+				|| _image != null || _imageUrl != null)
 				return true;
 			if (includeShadow && ShouldSerializeShadow())
 				return true;
@@ -536,7 +536,6 @@ namespace ZaltaVex.Licensing.v5
 								{
 									_image = System.Drawing.Image.FromStream(stream) as Bitmap;
 								}
-								reader.Read();
 							}
 							break;
 						case "Font":

@@ -47,6 +47,9 @@ namespace ZaltaVex.Licensing.v5 {
             // not invalidate the panel.
             _skin = null;
         }
+        private static System.Drawing.PointF[] Corners(System.Drawing.RectangleF r) {
+            return new System.Drawing.PointF[] { r.Location, new System.Drawing.PointF(r.Right, r.Top), new System.Drawing.PointF(r.Left, r.Bottom) };
+        }
         /// <summary>
         /// Draws the panel
         /// </summary>
@@ -95,13 +98,15 @@ namespace ZaltaVex.Licensing.v5 {
             using (System.Drawing.Image BottomLeft = SkinBitmap.Clone(new System.Drawing.Rectangle(0, (SkinBitmap.Height - GripSizeBottom), GripSizeLeft, GripSizeBottom), System.Drawing.Imaging.PixelFormat.Format32bppArgb)) {
                 g.DrawImage(BottomLeft, 0, (ClientRect.Bottom - GripSizeBottom));
             }
+            // The strips are drawn to corner points: libgdiplus (Mono) draws a part that keeps its
+            // height or width unscaled when given a destination rectangle.
             // The source strips are one pixel shorter than the span between the corners. For a
             // 100-pixel-wide skin with 16-pixel grips, the top strip reads x 16 to 82 (width 67)
             // and stretches it across the client width minus 32.
-            g.DrawImage(SkinBitmap, (new System.Drawing.RectangleF(GripSizeLeft, 0, (ClientRect.Width - GripSizeLeft - GripSizeRight), GripSizeTop)), (new System.Drawing.RectangleF((float)GripSizeLeft, (float)0, (float)(SkinBitmap.Width - GripSizeLeft - GripSizeRight - 1), (float)GripSizeTop)), System.Drawing.GraphicsUnit.Pixel);
-            g.DrawImage(SkinBitmap, (new System.Drawing.RectangleF(GripSizeLeft, (ClientRect.Bottom - GripSizeBottom), (ClientRect.Width - GripSizeLeft - GripSizeRight), GripSizeBottom)), (new System.Drawing.RectangleF((float)GripSizeLeft, (float)(SkinBitmap.Height - GripSizeBottom), (float)(SkinBitmap.Width - GripSizeLeft - GripSizeRight - 1), (float)GripSizeBottom)), System.Drawing.GraphicsUnit.Pixel);
-            g.DrawImage(SkinBitmap, (new System.Drawing.RectangleF(0, GripSizeTop, GripSizeLeft, (ClientRect.Height - GripSizeTop - GripSizeBottom))), (new System.Drawing.RectangleF((float)0, (float)GripSizeTop, (float)GripSizeLeft, (float)(SkinBitmap.Height - GripSizeTop - GripSizeBottom - 1))), System.Drawing.GraphicsUnit.Pixel);
-            g.DrawImage(SkinBitmap, (new System.Drawing.RectangleF((ClientRect.Right - GripSizeRight), GripSizeTop, GripSizeRight, (ClientRect.Height - GripSizeTop - GripSizeBottom))), (new System.Drawing.RectangleF((float)(SkinBitmap.Width - GripSizeRight), (float)GripSizeTop, (float)GripSizeRight, (float)(SkinBitmap.Height - GripSizeTop - GripSizeBottom - 1))), System.Drawing.GraphicsUnit.Pixel);
+            g.DrawImage(SkinBitmap, Corners(new System.Drawing.RectangleF(GripSizeLeft, 0, (ClientRect.Width - GripSizeLeft - GripSizeRight), GripSizeTop)), (new System.Drawing.RectangleF((float)GripSizeLeft, (float)0, (float)(SkinBitmap.Width - GripSizeLeft - GripSizeRight - 1), (float)GripSizeTop)), System.Drawing.GraphicsUnit.Pixel);
+            g.DrawImage(SkinBitmap, Corners(new System.Drawing.RectangleF(GripSizeLeft, (ClientRect.Bottom - GripSizeBottom), (ClientRect.Width - GripSizeLeft - GripSizeRight), GripSizeBottom)), (new System.Drawing.RectangleF((float)GripSizeLeft, (float)(SkinBitmap.Height - GripSizeBottom), (float)(SkinBitmap.Width - GripSizeLeft - GripSizeRight - 1), (float)GripSizeBottom)), System.Drawing.GraphicsUnit.Pixel);
+            g.DrawImage(SkinBitmap, Corners(new System.Drawing.RectangleF(0, GripSizeTop, GripSizeLeft, (ClientRect.Height - GripSizeTop - GripSizeBottom))), (new System.Drawing.RectangleF((float)0, (float)GripSizeTop, (float)GripSizeLeft, (float)(SkinBitmap.Height - GripSizeTop - GripSizeBottom - 1))), System.Drawing.GraphicsUnit.Pixel);
+            g.DrawImage(SkinBitmap, Corners(new System.Drawing.RectangleF((ClientRect.Right - GripSizeRight), GripSizeTop, GripSizeRight, (ClientRect.Height - GripSizeTop - GripSizeBottom))), (new System.Drawing.RectangleF((float)(SkinBitmap.Width - GripSizeRight), (float)GripSizeTop, (float)GripSizeRight, (float)(SkinBitmap.Height - GripSizeTop - GripSizeBottom - 1))), System.Drawing.GraphicsUnit.Pixel);
             // The middle reads the skin's inner area, minus one pixel each way, and stretches it
             // over the client area inside the grips. Right minus grips equals Width minus grips
             // here, because ClientRectangle always starts at 0.
