@@ -27,8 +27,4 @@ namespace ZaltaVex.Licensing.Core
 		void InitializeComponent() { }
 		void SetupSerial() { }
 	}
-	internal sealed partial class ResourceLocalizer
-	{
-		public string LookupResourceString(string text, bool replace, object[] param) { return text; }
-	}
 }
