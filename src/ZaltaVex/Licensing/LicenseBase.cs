@@ -219,6 +219,16 @@ namespace ZaltaVex.Licensing
 		}
 
 		/// <summary>
+		/// Reads an element of the rule's own that the reader stands on and moves past it; a rule
+		/// without elements of its own skips it.
+		/// </summary>
+		protected virtual bool ReadElement(XmlReader reader)
+		{
+			reader.Skip();
+			return true;
+		}
+
+		/// <summary>
 		/// Reads the child limit from its element and moves past that element.
 		/// </summary>
 		protected bool ReadChildLimit(XmlReader reader)
@@ -238,8 +248,8 @@ namespace ZaltaVex.Licensing
 		}
 
 		/// <summary>
-		/// Reads the content of a rule that has no elements of its own: the child limit, skipping
-		/// anything else, and moves past the rule's element.
+		/// Reads the content of a rule's element: the child limit, and each other element through
+		/// ReadElement. It moves past the rule's element.
 		/// </summary>
 		protected bool ReadBaseElements(XmlReader reader)
 		{
@@ -258,9 +268,9 @@ namespace ZaltaVex.Licensing
 						if (!ReadChildLimit(reader))
 							return false;
 					}
-					else
+					else if (!ReadElement(reader))
 					{
-						reader.Skip();
+						return false;
 					}
 				}
 				else

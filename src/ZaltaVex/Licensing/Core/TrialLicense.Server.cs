@@ -137,38 +137,17 @@ namespace ZaltaVex.Licensing.Core
 			expiryDate = value == null ? DateTime.MinValue : DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 			value = reader.GetAttribute(LicenseStrings.GetString( 1072));
 			retryCount = value == null ? 0 : HostDetector.ParseInt(value);
-			if (reader.IsEmptyElement)
-			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while (!reader.EOF)
-			{
-				if (reader.IsStartElement())
-				{
-					string name = reader.Name;
-					if (name == LicenseStrings.GetString( 1076))
-					{
-						uris.Add(reader.GetAttribute(LicenseStrings.GetString( 115)));
-						reader.Skip();
-					}
-					else if (name == ChildElementName)
-					{
-						if (!ReadChildLimit(reader))
-							return false;
-					}
-					else
-					{
-						reader.Skip();
-					}
-				}
-				else
-				{
-					reader.Read();
-					break;
-				}
-			}
+			return ReadBaseElements(reader);
+		}
+
+		/// <summary>
+		/// Reads a URI of the licence server.
+		/// </summary>
+		protected override bool ReadElement(XmlReader reader)
+		{
+			if (reader.Name == LicenseStrings.GetString( 1076))
+				uris.Add(reader.GetAttribute(LicenseStrings.GetString( 115)));
+			reader.Skip();
 			return true;
 		}
 	}
