@@ -17,7 +17,12 @@ namespace LicenseCheck
 				Console.Error.WriteLine("Usage: LicenseCheck type-name [licence-folder]");
 				return 2;
 			}
-			Type type = TypeNameHelper.ResolveType(args[0], true);
+			Type type = TypeNameHelper.ResolveType(args[0], false);
+			if (type == null)
+			{
+				Console.Error.WriteLine("Can't find the type " + args[0] + ".");
+				return 2;
+			}
 			if (args.Length > 1)
 				StoragePathProvider.Current.StoragePath = args[1];
 			try

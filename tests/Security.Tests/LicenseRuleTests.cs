@@ -1,6 +1,7 @@
 using System;
 using LicenseUsageMode = System.ComponentModel.LicenseUsageMode;
 using System.IO;
+using System.Diagnostics;
 using System.Xml;
 using Xunit;
 using ZaltaVex.Licensing;
@@ -84,6 +85,32 @@ namespace Security.Tests
 			LicenseCallback context = Context();
 			Assert.Equal(LicenseStatus.Failed, rule.Validate(context));
 			Assert.Contains("Low", context.Errors[0]);
+
+			// The test host has no entry assembly, so the LicenseCheck example runs the rule: its
+			// refusal names the rule's reason only where no entry admits LicenseCheck.exe.
+			string admitted = CheckWithValidationRule("LicenseC*");
+			Assert.Contains("No trusted signature", admitted);
+			Assert.DoesNotContain(LicenseStrings.GetString(1205), admitted);
+			Assert.Contains(LicenseStrings.GetString(1205), CheckWithValidationRule("LicenseX*"));
+		}
+
+		static string CheckWithValidationRule(string entry)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "licences-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, LicenseStrings.GetString(649)), String.Format(
+				"<LicenseFile><License type='ZaltaVex.Licensing.v5.License, ZaltaVex.Licensing' name='LicenseCheck.Program'><{0}>" +
+				"<Rule type='ZaltaVex.Licensing.Core.ValidationRule, ZaltaVex.Licensing'><Name name='{1}'/></Rule>" +
+				"</{0}></License></LicenseFile>", LicenseStrings.GetString(248), entry));
+			Process check = Process.Start(new ProcessStartInfo("mono", "LicenseCheck.exe \"LicenseCheck.Program, LicenseCheck\" " + folder)
+			{
+				WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+				UseShellExecute = false,
+				RedirectStandardOutput = true
+			});
+			string output = check.StandardOutput.ReadToEnd();
+			check.WaitForExit();
+			return output;
 		}
 
 		[Fact]
@@ -168,6 +195,9 @@ namespace Security.Tests
 			Assert.Throws<LicenseException>(() => rule.Entries.Add("x"));
 			Assert.Throws<LicenseException>(() => child.Flags = FlagSet.Unix);
 			Assert.Throws<LicenseException>(() => child.Items.Clear());
+			ScriptValidationRule script = new ScriptValidationRule();
+			new IncludeListRule { ChildLimit = script }.MakeReadOnly();
+			Assert.Throws<LicenseException>(() => script.Dependencies.Add("x"));
 		}
 	}
 }

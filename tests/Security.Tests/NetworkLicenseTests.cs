@@ -1,8 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using Xunit;
 using ZaltaVex.Licensing;
@@ -35,7 +38,7 @@ namespace Security.Tests
 			return server.StandardOutput.ReadLine();
 		}
 
-		static int FreePort()
+		public static int FreePort()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -87,15 +90,16 @@ namespace Security.Tests
 			Assert.Equal("refused SendBytes (3 bytes)", server.NextLine());
 		}
 
+		// A trial that lists servers, before its expiry, is valid only when a server answers 200.
 		[Fact]
-		public void TrialServerCheckFailsWhenTheServerRefuses()
+		public void TrialFailsWhenTheServerRefusesAndPassesWhenItAnswers200()
 		{
-			var trial = new TrialLicense { Token = "a b" };
+			var trial = new TrialLicense { Token = "a b", ExpiryDate = DateTime.Now.AddDays(10) };
 			trial.Uris.Add("http://127.0.0.1:" + server.TrialPort + "/trial");
 			var context = new LicenseCallback(typeof(NetworkLicenseTests), null, LicenseUsageMode.Runtime);
 
-			Assert.Equal(LicenseStatus.Failed, trial.Execute(context, false, null));
-			Assert.StartsWith("The licence server did not confirm the trial.", Assert.Single(context.Errors));
+			Assert.Equal(LicenseStatus.Failed, trial.Validate(context));
+			Assert.Contains("did not confirm the trial: The remote server returned an error: (403) Forbidden.", Assert.Single(context.Errors));
 			Assert.Equal("refused GET /trial?token=a%20b", server.NextLine());
 
 			bool calledBack = false;
@@ -105,6 +109,31 @@ namespace Security.Tests
 			Assert.True(operation.IsCompleted);
 			System.Threading.SpinWait.SpinUntil(() => calledBack, 5000);
 			Assert.True(calledBack);
+
+			var confirming = new HttpListener();
+			confirming.Prefixes.Add("http://127.0.0.1:" + LicenseServerFixture.FreePort() + "/");
+			confirming.Start();
+			confirming.BeginGetContext(result => confirming.EndGetContext(result).Response.Close(), null);
+			trial.Uris.Clear();
+			trial.Uris.Add(confirming.Prefixes.First() + "trial");
+			context = new LicenseCallback(typeof(NetworkLicenseTests), null, LicenseUsageMode.Runtime);
+			Assert.Equal(LicenseStatus.Valid, trial.Validate(context));
+			Assert.Empty(context.Errors);
+			confirming.Close();
+		}
+
+		[Fact]
+		public void RefusalKeepsItsDetailsThroughSerialization()
+		{
+			var refusal = new NetworkLicenseServiceException(new NetworkLicenseServiceExceptionDetails { Message = "refused" });
+			var formatter = new BinaryFormatter();
+			var stream = new MemoryStream();
+			formatter.Serialize(stream, refusal);
+			stream.Position = 0;
+
+			var read = (NetworkLicenseServiceException)formatter.Deserialize(stream);
+			Assert.Equal("refused", read.ErrorMessage);
+			Assert.Equal("refused", read.ErrorDetails.Message);
 		}
 
 		[Theory]

@@ -35,6 +35,12 @@ namespace ZaltaVex.Licensing.Core
 			return base.Verify(context);
 		}
 
+		protected internal override void MakeReadOnly()
+		{
+			base.MakeReadOnly();
+			dependencies.MakeReadOnly();
+		}
+
 		/// <summary>
 		/// Code that is a method reference calls that method; other code calls the method compiled
 		/// from it. Either is passed the context, this rule and the record under check.

@@ -69,6 +69,7 @@ namespace ZaltaVex.Licensing.Core
 		internal bool isEnabled;
 		internal int retryCount;
 		internal string token;
+		internal string answer;
 
 		/// <summary>
 		/// A trial fails once its expiry date, with the grace period in hours added, has passed.
@@ -90,7 +91,8 @@ namespace ZaltaVex.Licensing.Core
 
 		/// <summary>
 		/// Asks the licence server at each of Uris, up to RetryCount more times each, whether the
-		/// trial is valid; an HttpSettings in args is used for requests over HTTP.
+		/// trial is valid; an HttpSettings in args is used for requests over HTTP. The message box
+		/// of showUi shows only where a message loop runs to close it.
 		/// </summary>
 		public LicenseStatus Execute(LicenseCallback context, bool showUi, object[] args)
 		{
@@ -99,14 +101,14 @@ namespace ZaltaVex.Licensing.Core
 				for (int attempt = 0; attempt <= retryCount; attempt++)
 					if (IsValid(uri, settings))
 						return LicenseStatus.Valid;
-			string message = "The licence server did not confirm the trial.";
-			if (showUi)
+			string message = "The licence server did not confirm the trial: " + answer;
+			if (showUi && Application.MessageLoop)
 				MessageBox.Show(message, Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			return context.ReportError(message, this);
 		}
 
 		/// <summary>
-		/// The server confirms the trial, named by its token, by answering 200 OK.
+		/// The server confirms the trial, named by its token, by answering 200 OK; its answer is kept.
 		/// </summary>
 		public bool IsValid(string uri, HttpSettings settings)
 		{
@@ -115,10 +117,14 @@ namespace ZaltaVex.Licensing.Core
 			try
 			{
 				using (HttpWebResponse response = HostDetector.Request(uri, settings) as HttpWebResponse)
+				{
+					answer = response == null ? null : response.StatusDescription;
 					return response != null && response.StatusCode == HttpStatusCode.OK;
+				}
 			}
-			catch (WebException)
+			catch (WebException e)
 			{
+				answer = e.Message;
 				return false;
 			}
 		}

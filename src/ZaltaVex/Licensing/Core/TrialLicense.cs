@@ -188,6 +188,8 @@ namespace ZaltaVex.Licensing.Core
 			var status = EvaluateStatus(context);
 			if (status != LicenseStatus.Valid)
 				return status;
+			if (uris.Count > 0)
+				return RunCheck(context);
 			return LicenseStatus.Valid;
 		}
 		

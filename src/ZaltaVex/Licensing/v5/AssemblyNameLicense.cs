@@ -85,13 +85,13 @@ namespace ZaltaVex.Licensing.v5 {
 						foreach (string sExeName in AssemblyNameList) {
 							if ( String.Compare(sExeName, sExeFile, true) == 0 )
 								return true;
-							// An entry longer than four characters whose last four characters
-							// compare equal to "*" is treated as a prefix pattern.
+							// An entry longer than four characters that ends in "*" is treated as
+							// a prefix pattern.
 							if ( sExeName.Length > 4 ) {
-								if ( String.Compare(sExeName, sExeName.Length-4, "*", 0, 4, true) == 0 ) {
-									// Only the first sExeFile.Length characters of the entry are
-									// compared with the executable name.
-									if ( String.Compare(sExeName, 0, sExeFile, 0, sExeFile.Length, true) == 0 )
+								if ( String.Compare(sExeName, sExeName.Length-1, "*", 0, 1, true) == 0 ) {
+									// The entry's characters before the "*" must begin the
+									// executable name.
+									if ( String.Compare(sExeName, 0, sExeFile, 0, sExeName.Length-1, true) == 0 )
 										return true;
 								}
 							}

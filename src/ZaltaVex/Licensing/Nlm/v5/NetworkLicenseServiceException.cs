@@ -25,5 +25,15 @@ namespace ZaltaVex.Licensing.Nlm.v5
             this.ErrorDetails = details;
             this.ErrorMessage = details == null ? null : details.Message;
         }
+
+        /// <summary>
+        /// Writes what the serialization constructor reads.
+        /// </summary>
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("serviceMessage", this.ErrorMessage);
+            info.AddValue("serviceDetails", this.ErrorDetails);
+        }
     }
 }
