@@ -141,6 +141,12 @@ namespace _5dchart
 			var screenshotButton = new System.Windows.Controls.Button { Content = "Screenshot" };
 			screenshotButton.Click += MakeScreenshotToClipboard;
 			chartUC1.FirstPanel.Children.Add(screenshotButton);
+			var growButton = new System.Windows.Controls.Button { Content = "Grow" };
+			growButton.Click += chartEngine.IncreaseBubbleSize;
+			chartUC1.FirstPanel.Children.Add(growButton);
+			var shrinkButton = new System.Windows.Controls.Button { Content = "Shrink" };
+			shrinkButton.Click += chartEngine.DecreaseBubbleSize;
+			chartUC1.FirstPanel.Children.Add(shrinkButton);
 			var resolutionListBox = new System.Windows.Controls.ListBox { Items = { "480x360", "800x600", "1600x1200" } };
 			resolutionListBox.SelectionChanged += resolutionListBox_SelectionChanged;
 			var resolutionDropDownButton = new Xceed.Wpf.Toolkit.DropDownButton { Content = "JPEG", DropDownContent = resolutionListBox };
