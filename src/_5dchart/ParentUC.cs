@@ -117,6 +117,13 @@ namespace _5dchart
 		public void CreateChart()
 		{
 			chartEngine = new ChartEngine(IsEvaluation);
+			// The camera fields are in scene units. The camera looks from its position at the
+			// look-at point.
+			var camera = (System.Windows.Media.Media3D.PerspectiveCamera)chartEngine.Viewport3D.Camera;
+			camera.Position = new System.Windows.Media.Media3D.Point3D(camera_x, camera_y, camera_z);
+			camera.LookDirection = new System.Windows.Media.Media3D.Point3D(camera_lookat_x, camera_lookat_y, camera_lookat_z) - camera.Position;
+			camera.UpDirection = new System.Windows.Media.Media3D.Vector3D(camera_updirection_x, camera_updirection_y, camera_updirection_z);
+			camera.FieldOfView = camera_fov;
 			chartEngine.Background = background_color;
 			chartEngine.XAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(1, 0, 0), x_axis_name, x_axis_min, x_axis_max, x_axis_crosspoint, x_axis_length_factor, x_axis_color, x_scale_marks, x_axis_text_color, x_axis_text_size, x_show_axis_name, x_show_unit_marks, x_show_unit_labels);
 			chartEngine.YAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), y_axis_name, y_axis_min, y_axis_max, y_axis_crosspoint, y_axis_length_factor, y_axis_color, y_scale_marks, y_axis_text_color, y_axis_text_size, y_show_axis_name, y_show_unit_marks, y_show_unit_labels);
