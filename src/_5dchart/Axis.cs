@@ -9,9 +9,9 @@ namespace _5dchart
 
     /// <summary>
     /// One value axis through the cross point: a line from AxisMin to AxisMax along its
-    /// direction, a ring at each scale mark, a caption past the end and a label at each scale
-    /// mark. The caption and the labels are not children of the axis: ChartEngine.AddAxis adds
-    /// them to the scene beside it.
+    /// direction, a ring at each scale mark, a caption past the end, a label at each scale mark
+    /// and, when asked, a label at its minimum, maximum and cross point. The caption and the
+    /// labels are not children of the axis: ChartEngine.AddAxis adds them to the scene beside it.
     /// </summary>
     public class Axis : ModelVisual3D
     {
@@ -27,7 +27,7 @@ namespace _5dchart
         // A unit vector: the axis runs through the scene origin along it.
         private Vector3D Direction;
 
-        public Axis(Vector3D direction, string name, double min, double max, double crossPoint, double lengthFactor, Color color, List<Tuple<double, string>> scaleMarks, Color textColor, double textSize, bool showName, bool showUnitMarks, bool showUnitLabels)
+        public Axis(Vector3D direction, string name, double min, double max, double crossPoint, double lengthFactor, Color color, List<Tuple<double, string>> scaleMarks, Color textColor, double textSize, bool showName, bool showUnitMarks, bool showUnitLabels, bool showMin, string minText, bool showMax, string maxText, bool showCrossPoint, string crossPointText)
         {
             Direction = direction;
             AxisName = name;
@@ -48,6 +48,18 @@ namespace _5dchart
                 {
                     UnitLabels.Add(NewLabel(mark.Item2, GetPoint(mark.Item1), textColor, textSize));
                 }
+            }
+            if (showMin)
+            {
+                UnitLabels.Add(NewLabel(minText, GetPoint(min), textColor, textSize));
+            }
+            if (showMax)
+            {
+                UnitLabels.Add(NewLabel(maxText, GetPoint(max), textColor, textSize));
+            }
+            if (showCrossPoint)
+            {
+                UnitLabels.Add(NewLabel(crossPointText, GetPoint(crossPoint), textColor, textSize));
             }
             if (showName)
             {

@@ -125,9 +125,9 @@ namespace _5dchart
 			camera.UpDirection = new System.Windows.Media.Media3D.Vector3D(camera_updirection_x, camera_updirection_y, camera_updirection_z);
 			camera.FieldOfView = camera_fov;
 			chartEngine.Background = background_color;
-			chartEngine.XAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(1, 0, 0), x_axis_name, x_axis_min, x_axis_max, x_axis_crosspoint, x_axis_length_factor, x_axis_color, x_scale_marks, x_axis_text_color, x_axis_text_size, x_show_axis_name, x_show_unit_marks, x_show_unit_labels);
-			chartEngine.YAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), y_axis_name, y_axis_min, y_axis_max, y_axis_crosspoint, y_axis_length_factor, y_axis_color, y_scale_marks, y_axis_text_color, y_axis_text_size, y_show_axis_name, y_show_unit_marks, y_show_unit_labels);
-			chartEngine.ZAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 0, 1), z_axis_name, z_axis_min, z_axis_max, z_axis_crosspoint, z_axis_length_factor, z_axis_color, z_scale_marks, z_axis_text_color, z_axis_text_size, z_show_axis_name, z_show_unit_marks, z_show_unit_labels);
+			chartEngine.XAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(1, 0, 0), x_axis_name, x_axis_min, x_axis_max, x_axis_crosspoint, x_axis_length_factor, x_axis_color, x_scale_marks, x_axis_text_color, x_axis_text_size, x_show_axis_name, x_show_unit_marks, x_show_unit_labels, x_show_min, x_axis_min_f, x_show_max, x_axis_max_f, x_show_crosspoint, x_axis_crosspoint_f);
+			chartEngine.YAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), y_axis_name, y_axis_min, y_axis_max, y_axis_crosspoint, y_axis_length_factor, y_axis_color, y_scale_marks, y_axis_text_color, y_axis_text_size, y_show_axis_name, y_show_unit_marks, y_show_unit_labels, y_show_min, y_axis_min_f, y_show_max, y_axis_max_f, y_show_crosspoint, y_axis_crosspoint_f);
+			chartEngine.ZAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 0, 1), z_axis_name, z_axis_min, z_axis_max, z_axis_crosspoint, z_axis_length_factor, z_axis_color, z_scale_marks, z_axis_text_color, z_axis_text_size, z_show_axis_name, z_show_unit_marks, z_show_unit_labels, z_show_min, z_axis_min_f, z_show_max, z_axis_max_f, z_show_crosspoint, z_axis_crosspoint_f);
 			chartEngine.SAxis = new SizeAxis { AxisName = s_name, Scale = s_scale, Type = (SizeAxisType)s_type };
 			chartEngine.AddBubbles(bubbles_full_table);
 
