@@ -25,6 +25,7 @@ namespace ChartExample
             chart.x_show_unit_labels = chart.y_show_unit_labels = chart.z_show_unit_labels = true;
             chart.camera_x = 260; chart.camera_y = 160; chart.camera_z = 200; chart.camera_fov = 35;
             chart.camera_lookat_x = 50; chart.camera_lookat_y = 40; chart.camera_lookat_z = 50; chart.camera_updirection_y = 1;
+            chart.xz_pane = 1;
             chart.s_name = "Size"; chart.s_scale = 1; chart.s_type = (int)SizeAxisType.Radius;
             chart.show_legend = chart.legend_colors = chart.legend_numbers = true;
             chart.legend_text_color = Colors.Black; chart.legend_text_size = 1;

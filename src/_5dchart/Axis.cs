@@ -84,7 +84,7 @@ namespace _5dchart
         }
 
         // Maps a data value to its scene point the same way Bubble places its centre.
-        private Point3D GetPoint(double value)
+        public Point3D GetPoint(double value)
         {
             return (Point3D)(Direction * ((value - CrossPoint) * PixelSize / (AxisMax - AxisMin)));
         }

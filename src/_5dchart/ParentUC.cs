@@ -129,6 +129,22 @@ namespace _5dchart
 			chartEngine.YAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), y_axis_name, y_axis_min, y_axis_max, y_axis_crosspoint, y_axis_length_factor, y_axis_color, y_scale_marks, y_axis_text_color, y_axis_text_size, y_show_axis_name, y_show_unit_marks, y_show_unit_labels, y_show_min, y_axis_min_f, y_show_max, y_axis_max_f, y_show_crosspoint, y_axis_crosspoint_f);
 			chartEngine.ZAxis = new Axis(new System.Windows.Media.Media3D.Vector3D(0, 0, 1), z_axis_name, z_axis_min, z_axis_max, z_axis_crosspoint, z_axis_length_factor, z_axis_color, z_scale_marks, z_axis_text_color, z_axis_text_size, z_show_axis_name, z_show_unit_marks, z_show_unit_labels, z_show_min, z_axis_min_f, z_show_max, z_axis_max_f, z_show_crosspoint, z_axis_crosspoint_f);
 			chartEngine.SAxis = new SizeAxis { AxisName = s_name, Scale = s_scale, Type = (SizeAxisType)s_type };
+			// A nonzero pane field shows that pane.
+			if (xy_pane != 0)
+			{
+				chartEngine.XYPane = new AxisPane(chartEngine.XAxis, chartEngine.YAxis);
+				chartEngine.AddAxisPane(chartEngine.XYPane);
+			}
+			if (xz_pane != 0)
+			{
+				chartEngine.XZPane = new AxisPane(chartEngine.XAxis, chartEngine.ZAxis);
+				chartEngine.AddAxisPane(chartEngine.XZPane);
+			}
+			if (yz_pane != 0)
+			{
+				chartEngine.YZPane = new AxisPane(chartEngine.YAxis, chartEngine.ZAxis);
+				chartEngine.AddAxisPane(chartEngine.YZPane);
+			}
 			chartEngine.AddBubbles(bubbles_full_table);
 
 			// The first column holds the buttons. The viewport fills the second, under
