@@ -26,6 +26,8 @@ namespace ChartExample
             chart.camera_x = 260; chart.camera_y = 160; chart.camera_z = 200; chart.camera_fov = 35;
             chart.camera_lookat_x = 50; chart.camera_lookat_y = 40; chart.camera_lookat_z = 50; chart.camera_updirection_y = 1;
             chart.xz_pane = 1;
+            chart.show_plane = true; chart.plane_cell_size = 1; chart.plane_cell_minor_major = 5; chart.plane_length = 10; chart.plane_width = 10;
+            chart.plane_color = Colors.Goldenrod;
             chart.s_name = "Size"; chart.s_scale = 1; chart.s_type = (int)SizeAxisType.Radius;
             chart.show_legend = chart.legend_colors = chart.legend_numbers = true;
             chart.legend_text_color = Colors.Black; chart.legend_text_size = 1;
@@ -34,7 +36,7 @@ namespace ChartExample
             chart.bubbles_full_table.Add(Bubble(3, "Gamma", 8, 2, 7, 3, Colors.SteelBlue, BubbleType.Sphere));
             chart.CreateChart();
 
-            var form = new Form { Text = "5D chart", ClientSize = new System.Drawing.Size(800, 600) };
+            var form = new Form { Text = "5D chart: " + chart.plane_resulting_equation, ClientSize = new System.Drawing.Size(800, 600) };
             form.Controls.Add(chart);
             Application.Run(form);
         }

@@ -145,6 +145,11 @@ namespace _5dchart
 				chartEngine.YZPane = new AxisPane(chartEngine.YAxis, chartEngine.ZAxis);
 				chartEngine.AddAxisPane(chartEngine.YZPane);
 			}
+			if (show_plane)
+			{
+				chartEngine.RegressionPlane = new RegressionPlane(chartEngine, bubbles_full_table, plane_cell_size, plane_cell_minor_major, plane_length, plane_width, plane_color);
+				plane_resulting_equation = chartEngine.RegressionPlane.Equation;
+			}
 			chartEngine.AddBubbles(bubbles_full_table);
 
 			// The first column holds the buttons. The viewport fills the second, under
