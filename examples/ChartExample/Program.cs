@@ -6,7 +6,8 @@ using _5dchart;
 
 namespace ChartExample
 {
-    // Hosts the 5D chart with three bubbles. It builds anywhere, and runs where WPF does.
+    // Hosts the 5D chart with three bubbles, its own camera, the XZ pane and the regression plane,
+    // whose equation is the window's title. It builds anywhere, and runs where WPF does.
     static class Program
     {
         [STAThread]
@@ -30,7 +31,8 @@ namespace ChartExample
             chart.plane_color = Colors.Goldenrod;
             chart.s_name = "Size"; chart.s_scale = 1; chart.s_type = (int)SizeAxisType.Radius;
             chart.show_legend = chart.legend_colors = chart.legend_numbers = true;
-            chart.legend_text_color = Colors.Black; chart.legend_text_size = 1;
+            // In evaluation mode the legend's background is black, so its text is white.
+            chart.legend_text_color = Colors.White; chart.legend_text_size = 1;
             chart.bubbles_full_table.Add(Bubble(1, "Alpha", 2, 3, 4, 4, Colors.OrangeRed, BubbleType.Sphere));
             chart.bubbles_full_table.Add(Bubble(2, "Beta", 6, 7, 2, 6, Colors.SeaGreen, BubbleType.Cube));
             chart.bubbles_full_table.Add(Bubble(3, "Gamma", 8, 2, 7, 3, Colors.SteelBlue, BubbleType.Sphere));
