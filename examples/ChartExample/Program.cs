@@ -6,7 +6,8 @@ using _5dchart;
 
 namespace ChartExample
 {
-    // Hosts the 5D chart with three bubbles. It builds anywhere, and runs where WPF does.
+    // Hosts the 5D chart with three bubbles, its own camera, the XZ pane and the regression plane,
+    // whose equation is the window's title. It builds anywhere, and runs where WPF does.
     static class Program
     {
         [STAThread]
@@ -23,15 +24,21 @@ namespace ChartExample
             chart.x_show_axis_name = chart.y_show_axis_name = chart.z_show_axis_name = true;
             chart.x_show_unit_marks = chart.y_show_unit_marks = chart.z_show_unit_marks = true;
             chart.x_show_unit_labels = chart.y_show_unit_labels = chart.z_show_unit_labels = true;
+            chart.camera_x = 260; chart.camera_y = 160; chart.camera_z = 200; chart.camera_fov = 35;
+            chart.camera_lookat_x = 50; chart.camera_lookat_y = 40; chart.camera_lookat_z = 50; chart.camera_updirection_y = 1;
+            chart.xz_pane = 1;
+            chart.show_plane = true; chart.plane_cell_size = 1; chart.plane_cell_minor_major = 5; chart.plane_length = 10; chart.plane_width = 10;
+            chart.plane_color = Colors.Goldenrod;
             chart.s_name = "Size"; chart.s_scale = 1; chart.s_type = (int)SizeAxisType.Radius;
             chart.show_legend = chart.legend_colors = chart.legend_numbers = true;
-            chart.legend_text_color = Colors.Black; chart.legend_text_size = 1;
+            // In evaluation mode the legend's background is black, so its text is white.
+            chart.legend_text_color = Colors.White; chart.legend_text_size = 1;
             chart.bubbles_full_table.Add(Bubble(1, "Alpha", 2, 3, 4, 4, Colors.OrangeRed, BubbleType.Sphere));
             chart.bubbles_full_table.Add(Bubble(2, "Beta", 6, 7, 2, 6, Colors.SeaGreen, BubbleType.Cube));
             chart.bubbles_full_table.Add(Bubble(3, "Gamma", 8, 2, 7, 3, Colors.SteelBlue, BubbleType.Sphere));
             chart.CreateChart();
 
-            var form = new Form { Text = "5D chart", ClientSize = new System.Drawing.Size(800, 600) };
+            var form = new Form { Text = "5D chart: " + chart.plane_resulting_equation, ClientSize = new System.Drawing.Size(800, 600) };
             form.Controls.Add(chart);
             Application.Run(form);
         }
