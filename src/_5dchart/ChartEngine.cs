@@ -221,10 +221,9 @@ namespace _5dchart
         {
             set
             {
-                XAxisValue = value;
                 // A non-null axis is added to the scene together with its caption and unit labels.
-                // A null value removes only the axis visual stored earlier. That axis's caption
-                // and labels stay in the scene.
+                // A null value removes only the axis visual stored earlier, so it is removed
+                // before the field changes. That axis's caption and labels stay in the scene.
                 if (value != null)
                 {
                     AddAxis(value);
@@ -232,10 +231,9 @@ namespace _5dchart
                 else
                 {
                     Trace.WriteLine(DateTime.Now + " - ChartEngine XAxis_set: deleted");
-                    // XAxisValue has already been set to null on the line above, so this removes
-                    // null rather than the previous axis.
                     VisualsWithMySorting.Children.Remove(XAxisValue);
                 }
+                XAxisValue = value;
             }
             get 
             { 
@@ -247,7 +245,6 @@ namespace _5dchart
         {
             set
             {
-                YAxisValue = value;
                 if (value != null)
                 {
                     AddAxis(value);
@@ -257,6 +254,7 @@ namespace _5dchart
                     Trace.WriteLine(DateTime.Now + " - ChartEngine YAxis_set: deleted");
                     VisualsWithMySorting.Children.Remove(YAxisValue);
                 }
+                YAxisValue = value;
             }
             get { return YAxisValue;}
         }
@@ -265,7 +263,6 @@ namespace _5dchart
         {
             set
             {
-                ZAxisValue = value;
                 if (value != null)
                 {
                     AddAxis(value);
@@ -275,6 +272,7 @@ namespace _5dchart
                     Trace.WriteLine(DateTime.Now + " - ChartEngine ZAxis_set: deleted");
                     VisualsWithMySorting.Children.Remove(ZAxisValue);
                 }
+                ZAxisValue = value;
             }
             get { return ZAxisValue; }
         }
@@ -296,13 +294,13 @@ namespace _5dchart
         {
             set
             {
+                // The plane shown before is removed first. A plane that is missing or marked as not
+                // existing is then left out; otherwise the new plane is added.
+                VisualsWithMySorting.Children.Remove(RegressionPlaneValue);
                 RegressionPlaneValue = value;
-                // A plane that is missing or marked as not existing is removed. Otherwise the
-                // plane is added, and each call adds it again.
                 if ((value == null) || (!value._exist))
                 {
                     Trace.WriteLine(DateTime.Now + " - ChartEngine RegressionPlane_set: fault");
-                    VisualsWithMySorting.Children.Remove(RegressionPlaneValue);
                 }
                 else
                 {
@@ -482,14 +480,15 @@ namespace _5dchart
 
         /// <summary>
         /// Removes all bubble visuals and rebuilds them from the last table passed to AddBubbles.
-        /// If AddBubbles has never run, BubbleTable is null.
+        /// If AddBubbles has never run, BubbleTable is null and there is nothing to rebuild.
         /// </summary>
         private void RedrawBubbles()
         {
             Trace.WriteLine(DateTime.Now + " - ChartEngine.ComboSelectionChanged. calling DeleteBubbles: ");
             DeleteAllBubbles(this, null);
             Trace.WriteLine(DateTime.Now + " - ChartEngine.ComboSelectionChanged. calling AddBubbles. BubbleSize: " + BubbleSizeScale.ToString());
-            AddBubbles(BubbleTable);
+            if (BubbleTable != null)
+                AddBubbles(BubbleTable);
             Trace.WriteLine(DateTime.Now + " - ChartEngine.ComboSelectionChanged. Finished.");
         }
 

@@ -285,7 +285,7 @@ namespace _5dchart
 
 		/// <summary>
 		/// The Screenshot button is made hit-test invisible during the capture and restored
-		/// afterwards, so the state must be reset even when the capture succeeds.
+		/// afterwards, also when the capture or the clipboard fails.
 		/// </summary>
 		public void MakeScreenshotToClipboard(object sender, EventArgs e)
 		{
@@ -301,18 +301,24 @@ namespace _5dchart
 			}
 			// Let the hit-test change settle before rendering the bitmap.
 			Refresh(chartUC1.FirstPanel);
-			System.Windows.Media.Imaging.RenderTargetBitmap renderTargetBitmap = CreateBitmap(0);
-			System.Threading.Thread.Sleep(100);
-			System.Windows.Clipboard.SetImage(renderTargetBitmap);
-			System.Threading.Thread.Sleep(100);
-			Refresh(chartUC1.FirstPanel);
-			foreach (var child in chartUC1.FirstPanel.Children)
+			try
 			{
-				if (child is System.Windows.Controls.Button)
+				System.Windows.Media.Imaging.RenderTargetBitmap renderTargetBitmap = CreateBitmap(0);
+				System.Threading.Thread.Sleep(100);
+				System.Windows.Clipboard.SetImage(renderTargetBitmap);
+				System.Threading.Thread.Sleep(100);
+			}
+			finally
+			{
+				Refresh(chartUC1.FirstPanel);
+				foreach (var child in chartUC1.FirstPanel.Children)
 				{
-					if ((child as System.Windows.Controls.Button).Content == "Screenshot")
+					if (child is System.Windows.Controls.Button)
 					{
-						(child as System.Windows.Controls.Button).IsHitTestVisible = true;
+						if ((child as System.Windows.Controls.Button).Content == "Screenshot")
+						{
+							(child as System.Windows.Controls.Button).IsHitTestVisible = true;
+						}
 					}
 				}
 			}
