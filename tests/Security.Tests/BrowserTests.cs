@@ -90,6 +90,21 @@ namespace Security.Tests
 			}
 		}
 
+		// The control reports the back command's state with id 2 and the forward command's with 1.
+		[Fact]
+		public void CommandStateEventsSetCanGoBackAndCanGoForward()
+		{
+			using (BrowserHost browser = new BrowserHost())
+			{
+				browser.CommandStateChanged += delegate { };
+				IBrowserEvents events = browser;
+				events.__nf4e48e664a603543865edc77(2, true);
+				events.__nf4e48e664a603543865edc77(1, true);
+				Assert.True(browser.CanGoBack);
+				Assert.True(browser.CanGoForward);
+			}
+		}
+
 		[Fact]
 		public void ProtocolHandlerReadsLicenseCheckContentOverHttp()
 		{

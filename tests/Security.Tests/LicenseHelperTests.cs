@@ -24,6 +24,8 @@ namespace Security.Tests
 			Assert.True(version.CompareWithVersionInfo(revision) > 0);
 			Assert.True(revision.CompareWithVersion(new Version(2, 1, 0, 6)) < 0);
 			Assert.Equal(0, new ProductVersion("2.1.0.6").CompareWithVersion(new Version(2, 1, 0, 6)));
+			Assert.Equal(new Version(3, 0, 4507, 10), version.ToSystemVersion());
+			Assert.Equal(new Version(2, 1, 0, 5), revision.ToSystemVersion());
 			Assert.Throws<LicenseException>(() => new ProductVersion("2.x"));
 		}
 
@@ -63,6 +65,7 @@ namespace Security.Tests
 			Assert.Same(typeof(XmlDocument), TypeNameHelper.ResolveType(name, true));
 			Assert.Same(typeof(XmlDocument), TypeNameHelper.ResolveType(TypeNameHelper.GetQualifiedTypeName(typeof(XmlDocument)), true));
 			Assert.Same(typeof(XmlDocument), TypeNameHelper.ResolveType("System.Xml.XmlDocument, System.Xml, Version=99.0.0.0", true));
+			Assert.Same(typeof(XmlDocument), TypeNameHelper.ResolveType("XmlDocument, System.Xml", true, "System.Xml"));
 			Assert.Null(TypeNameHelper.ResolveType("No.Such.Type, System.Xml", false));
 
 			AssemblyIdentity identity = new AssemblyIdentity("Lib, Version=1.2.3.4, Culture=neutral, PublicKeyToken=b77a5c561934e089");

@@ -21,6 +21,8 @@ namespace Security.Tests
 			public string Caption = "#Title";
 			public string Note { get; set; } = "#Missing";
 			public string Plain { get; set; } = "Title";
+			// An indexer is not a localizable string: it has nothing to read without an index.
+			public string this[int index] { get { return Plain; } set { } }
 			public Request Child;
 		}
 

@@ -35,11 +35,14 @@ namespace Security.Tests
 		[Fact]
 		public void SendMailReturnsFalseWhenTheMailClientRefuses()
 		{
-			// With no mailbox set the stand-in returns MAPI_E_FAILURE (2); Mono's
-			// Marshal.ThrowExceptionForHR turns that into a FileNotFoundException, which SendMail catches.
+			// With no mailbox set the stand-in returns MAPI_E_FAILURE (2); an attachment it can't
+			// open gives MAPI_E_ATTACHMENT_NOT_FOUND (11).
 			Environment.SetEnvironmentVariable("MAPI_MAILBOX", null);
-
 			Assert.False(MailSender.SendMail("alice@example.org", "bob@example.org", "Lost", "No mailbox is set.", null, null));
+
+			string dir = Path.Combine(Path.GetTempPath(), "mailtests-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("MAPI_MAILBOX", Path.Combine(dir, "mailbox"));
+			Assert.False(MailSender.SendMail("alice@example.org", "bob@example.org", "Lost", "The report is missing.", Path.Combine(dir, "report.txt"), null));
 		}
 	}
 }

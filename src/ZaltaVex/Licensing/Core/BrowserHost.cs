@@ -242,7 +242,7 @@ namespace ZaltaVex.Licensing.Core {
       
       void IBrowserEvents.__nf4e48e664a603543865edc77(int command, bool enable) {
          if (CommandStateHandler != null) {
-            // Raw command ids are cast without checking. Ids other than Back (0) and Forward (1)
+            // Raw command ids are cast without checking. Ids other than Back (2) and Forward (1)
             // are still passed on but change no flag.
             NavigationCapability capability = (NavigationCapability) command;
             switch (capability) {
@@ -276,9 +276,8 @@ namespace ZaltaVex.Licensing.Core {
       
       void IBrowserEvents.__nf4e48e664a603543865edc77(object dispatch, ref object url, ref object flags, ref object targetFrameName, ref object postData, ref object headers, ref bool cancel) {
          // The as-casts turn values of unexpected types into null for the handler. A true result
-         // cancels the navigation, after GoForward has been requested.
+         // cancels the navigation.
          if (NavigatingHandler != null && NavigatingHandler(this, url as string, targetFrameName as string, postData as byte[], headers as string)) {
-            this.GoForward();
             cancel = true;
          }
       }
@@ -461,7 +460,7 @@ namespace ZaltaVex.Licensing.Core {
       public enum NavigationCapability {
          Forward = 1,
          
-         Back = 0,
+         Back = 2,
          
          Unknown = -1
       }

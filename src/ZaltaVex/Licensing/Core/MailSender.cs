@@ -77,6 +77,7 @@ internal sealed class MailSender
 		try
 		{
 			MapiNative.MapiMessage      message;
+			string						tempfile = null;
 			message.Reserved = 0;
 			message.Subject = subject;
 			message.Body = body;
@@ -114,7 +115,6 @@ internal sealed class MailSender
 				// to a temporary file.
 				file.FileName = Path.GetFileName(attachment);
 
-				string			tempfile;
 				if (attachmentData != null)
 				{
 					tempfile = Path.GetTempFileName();
@@ -136,11 +136,16 @@ internal sealed class MailSender
 			int					code = MapiNative.MAPISendMail(IntPtr.Zero, IntPtr.Zero, ref message, /* MAPI_LOGON_UI | MAPI_DIALOG */ 9, 0);
 			// Read the error right after the call, before another platform call can overwrite it.
 			int					lerr = Marshal.GetLastWin32Error();
-			Marshal.ThrowExceptionForHR(code);
+			// The buffers and the temporary file are released before an error is thrown.
+			Marshal.FreeHGlobal(message.RecipientsPtr);
+			Marshal.FreeHGlobal(message.FilesPtr);
+			if (tempfile != null)
+				File.Delete(tempfile);
+			// MAPI reports failures, such as a user abort or a missing attachment, as positive codes.
+			if (code != 0)
+				throw new COMException(null, code);
 			if (lerr != 0)
 				Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
-
-			Marshal.FreeHGlobal(message.RecipientsPtr);
 		}
 		catch (System.Runtime.InteropServices.COMException ex)
 		{

@@ -148,7 +148,7 @@ internal sealed partial class ProductVersion :
 								if (s.Length != 0)
 									break;
 							}
-							if (s.Length <= 0)
+							if (n >= subv.Length)
 								continue;
 							RevisionValue = HostDetector.ParseInt(s);
 						}
@@ -383,9 +383,14 @@ internal sealed partial class ProductVersion :
 
 	public System.Version ToSystemVersion()
 	{
-		// Uses the original text, not the parsed parts, so values set through the part setters are
-		// not reflected.
-		return new System.Version(SourceText);
+		// Built from the parts, so a version made from System.Version, or text with a suffix or an
+		// R revision, converts too. An unset build or revision is left out as System.Version does;
+		// a revision without a build counts the build as 0.
+		if (RevisionValue >= 0)
+			return new System.Version(MajorValue, MinorValue, System.Math.Max(BuildValue, 0), RevisionValue);
+		if (BuildValue >= 0)
+			return new System.Version(MajorValue, MinorValue, BuildValue);
+		return new System.Version(MajorValue, MinorValue);
 	}
 }
 }

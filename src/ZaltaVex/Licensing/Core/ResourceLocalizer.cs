@@ -308,8 +308,9 @@ internal sealed partial class ResourceLocalizer
 					continue;
 				}
 
-				// Only public instance strings that are both readable and writable are localized.
-				if (pi.PropertyType == typeof(string) && pi.CanWrite && pi.CanRead)
+				// Only public instance strings that are both readable and writable are localized;
+				// an indexer has no value to read without an index.
+				if (pi.PropertyType == typeof(string) && pi.CanWrite && pi.CanRead && pi.GetIndexParameters().Length == 0)
 				{
 					string		s = pi.GetValue(curobj, x) as string;
 					if (s is string && s.Length > 1 && s[0] == '#')

@@ -532,10 +532,9 @@ namespace ZaltaVex.Licensing.v5
 								reader.Read();
 								_imageEncoding = reader.ReadString();
 								reader.Read();
-								using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(_imageEncoding)))
-								{
-									_image = System.Drawing.Image.FromStream(stream) as Bitmap;
-								}
+								// The stream stays open: an image read from a stream needs it for as long as
+								// the image lives.
+								_image = System.Drawing.Image.FromStream(new MemoryStream(Convert.FromBase64String(_imageEncoding))) as Bitmap;
 							}
 							break;
 						case "Font":

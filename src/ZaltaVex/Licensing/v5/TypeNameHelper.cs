@@ -68,7 +68,7 @@ namespace ZaltaVex.Licensing.v5 {
 					if ( c == null ) {
 						try {
 							//remove Version, Culture, PublicKeyToken parts from the assembly info
-							asmn = Regex.Replace (asmn, @",(\s*(Version\s*\=\s*[^,]*,?)|(Culture\s*\=\s*[^,]*,?)|(PublicKeyToken\s*\=\s*[^,]*,?))(?i)", "");
+							asmn = Regex.Replace (asmn, @"(?i),\s*(Version|Culture|PublicKeyToken)\s*\=\s*[^,]*", "");
 							c = Assembly.Load (asmn);
 						} catch {
 						}
@@ -84,7 +84,8 @@ namespace ZaltaVex.Licensing.v5 {
 						}
 					}
 					if ( c != null ) {
-						d = c.GetType (asmtn, bThrow, true);
+						// With a default namespace to try, the first lookup must not throw.
+						d = c.GetType (asmtn, bThrow && defaultNamespace == null, true);
 						if ( d == null && defaultNamespace != null )
 							d = c.GetType (defaultNamespace + asmtn, bThrow, true);
 					}
