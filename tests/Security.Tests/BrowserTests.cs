@@ -98,8 +98,8 @@ namespace Security.Tests
 			{
 				browser.CommandStateChanged += delegate { };
 				IBrowserEvents events = browser;
-				events.__nf4e48e664a603543865edc77(2, true);
-				events.__nf4e48e664a603543865edc77(1, true);
+				events.CommandStateChange(2, true);
+				events.CommandStateChange(1, true);
 				Assert.True(browser.CanGoBack);
 				Assert.True(browser.CanGoForward);
 			}

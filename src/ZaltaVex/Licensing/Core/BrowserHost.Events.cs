@@ -3,42 +3,42 @@ using System.Runtime.InteropServices;
 namespace ZaltaVex.Licensing.Core {
    /// <summary>
    /// DWebBrowserEvents2, the event dispinterface of the WebBrowser control. The control calls the
-   /// sink through IDispatch, so the DispId alone picks the method behind each overloaded name.
+   /// sink through IDispatch, so the DispId alone picks the method.
    /// </summary>
    [ComImport]
    [Guid("34A715A0-6587-11D0-924A-0020AFC7AC4D")]
    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
    internal interface IBrowserEvents {
       [DispId(102)]
-      void __nf4e48e664a603543865edc77(string text);
+      void StatusTextChange(string text);
       
       [DispId(108)]
-      void __nf4e48e664a603543865edc77(int progress, int progressMax);
+      void ProgressChange(int progress, int progressMax);
       
       [DispId(105)]
-      void __nf4e48e664a603543865edc77(int command, bool enable);
+      void CommandStateChange(int command, bool enable);
       
       [DispId(253)]
-      void __nf4e48e664a603543865edc77();
+      void OnQuit();
       
       /// <summary>
       /// DownloadComplete (104) is the completion event without arguments; DocumentComplete (259)
       /// carries the frame and its URL, which this signature could not take.
       /// </summary>
       [DispId(104)]
-      void __n1f25b319b4010902261d3041();
+      void DownloadComplete();
       
       [DispId(113)]
-      void __n1f25b319b4010902261d3041(string text);
+      void TitleChange(string text);
       
       [DispId(112)]
-      void __n448f8057d0bbd8fa83378543(string property);
+      void PropertyChange(string property);
       
       [DispId(250)]
-      void __nf4e48e664a603543865edc77(object dispatch, ref object url, ref object flags, ref object targetFrameName, ref object postData, ref object headers, ref bool cancel);
+      void BeforeNavigate2(object dispatch, ref object url, ref object flags, ref object targetFrameName, ref object postData, ref object headers, ref bool cancel);
       
       [DispId(269)]
-      void __nf4e48e664a603543865edc77(int secureLockIcon);
+      void SetSecureLockIcon(int secureLockIcon);
    }
    
    internal delegate void TextHandler(object sender, string text);

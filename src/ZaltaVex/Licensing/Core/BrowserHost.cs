@@ -232,15 +232,15 @@ namespace ZaltaVex.Licensing.Core {
          ControlType.InvokeMember(LicenseStrings.GetString(548), BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, ControlObject, args);
       }
       
-      void IBrowserEvents.__nf4e48e664a603543865edc77(string text) {
+      void IBrowserEvents.StatusTextChange(string text) {
          if (StatusTextHandler != null) StatusTextHandler(this, text);
       }
       
-      void IBrowserEvents.__nf4e48e664a603543865edc77(int progress, int progressMax) {
+      void IBrowserEvents.ProgressChange(int progress, int progressMax) {
          if (ProgressHandler != null) ProgressHandler(this, progress, progressMax);
       }
       
-      void IBrowserEvents.__nf4e48e664a603543865edc77(int command, bool enable) {
+      void IBrowserEvents.CommandStateChange(int command, bool enable) {
          if (CommandStateHandler != null) {
             // Raw command ids are cast without checking. Ids other than Back (2) and Forward (1)
             // are still passed on but change no flag.
@@ -258,23 +258,23 @@ namespace ZaltaVex.Licensing.Core {
          }
       }
       
-      void IBrowserEvents.__nf4e48e664a603543865edc77() {
+      void IBrowserEvents.OnQuit() {
          if (QuitHandler != null) QuitHandler(this, EventArgs.Empty);
       }
       
-      void IBrowserEvents.__n1f25b319b4010902261d3041() {
+      void IBrowserEvents.DownloadComplete() {
          if (DocumentCompleteHandler != null) DocumentCompleteHandler(this, EventArgs.Empty);
       }
       
-      void IBrowserEvents.__n1f25b319b4010902261d3041(string text) {
+      void IBrowserEvents.TitleChange(string text) {
          if (TitleHandler != null) TitleHandler(this, text);
       }
       
-      void IBrowserEvents.__n448f8057d0bbd8fa83378543(string property) {
+      void IBrowserEvents.PropertyChange(string property) {
          if (PropertyHandler != null) PropertyHandler(this, property);
       }
       
-      void IBrowserEvents.__nf4e48e664a603543865edc77(object dispatch, ref object url, ref object flags, ref object targetFrameName, ref object postData, ref object headers, ref bool cancel) {
+      void IBrowserEvents.BeforeNavigate2(object dispatch, ref object url, ref object flags, ref object targetFrameName, ref object postData, ref object headers, ref bool cancel) {
          // The as-casts turn values of unexpected types into null for the handler. A true result
          // cancels the navigation.
          if (NavigatingHandler != null && NavigatingHandler(this, url as string, targetFrameName as string, postData as byte[], headers as string)) {
@@ -282,7 +282,7 @@ namespace ZaltaVex.Licensing.Core {
          }
       }
       
-      void IBrowserEvents.__nf4e48e664a603543865edc77(int secureLockIcon) {
+      void IBrowserEvents.SetSecureLockIcon(int secureLockIcon) {
          // Values outside 0 through 6 are passed on as unnamed SecurityLevel values.
          if (SecureLockHandler != null) SecureLockHandler(this, (SecurityLevel) secureLockIcon);
       }

@@ -14,7 +14,7 @@ namespace ZaltaVex.Licensing.Core
 			CapacityValue = capacity;
 		}
 
-		internal int __n62b218a7a977a3c8cf4c5654()
+		internal int GetCapacity()
 		{
 			return CapacityValue;
 		}

@@ -25,7 +25,7 @@ namespace ZaltaVex.Licensing.Core
 			CurrentLimit = limit;
 			// Capacity is read from the limit only when a limit is assigned, here or in SetLimit.
 			// It is not refreshed otherwise.
-			LimitCapacity = limit.__n62b218a7a977a3c8cf4c5654();
+			LimitCapacity = limit.GetCapacity();
 		}
 
 		public event EventHandler Changed
@@ -94,7 +94,7 @@ namespace ZaltaVex.Licensing.Core
 		{
 			// Both fields are set together so that Capacity always matches the current limit.
 			CurrentLimit = limit;
-			LimitCapacity = limit.__n62b218a7a977a3c8cf4c5654();
+			LimitCapacity = limit.GetCapacity();
 			OnChanged(EventArgs.Empty);
 		}
 
