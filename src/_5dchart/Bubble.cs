@@ -247,36 +247,36 @@ namespace _5dchart
                 {
                     // The disc thickness is 2 × (fat × 0.005 + 0.15). For example, fat 1 gives
                     // 0.31. Back material keeps the disc visible from behind the plane.
-                    XYProjection = new PipeVisual3D { Material = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), BackMaterial = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), Diameter = 2 * Radius * showXYProjection, Point1 = new Point3D(Center.X, Center.Y, -(fatXYprojection * 0.005 +0.15)), Point2 = new Point3D(Center.X, Center.Y, (fatXYprojection * 0.005 + 0.15)) };
+                    XYProjection = new PipeVisual3D { Material = new DiffuseMaterial(LineBrush), BackMaterial = new DiffuseMaterial(LineBrush), Diameter = 2 * Radius * showXYProjection, Point1 = new Point3D(Center.X, Center.Y, -(fatXYprojection * 0.005 +0.15)), Point2 = new Point3D(Center.X, Center.Y, (fatXYprojection * 0.005 + 0.15)) };
                 }
                 else if (Type == BubbleType.Cube)
                 {
                     // For a box, Height runs along Z, so the slab lies in XY.
-                    XYProjection = new BoxVisual3D { Material = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), BackMaterial = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), Length = 2 * Radius * showXYProjection, Width = 2 * Radius * showXYProjection, Height = 2 * (fatXYprojection * 0.005 + 0.15), Center = new Point3D(Center.X, Center.Y, 0) };
+                    XYProjection = new BoxVisual3D { Material = new DiffuseMaterial(LineBrush), BackMaterial = new DiffuseMaterial(LineBrush), Length = 2 * Radius * showXYProjection, Width = 2 * Radius * showXYProjection, Height = 2 * (fatXYprojection * 0.005 + 0.15), Center = new Point3D(Center.X, Center.Y, 0) };
                 }
             }
             if (showXZProjection != 0)
             {
                 if (Type == BubbleType.Sphere)
                 {
-                    XZProjection = new PipeVisual3D { Material = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), BackMaterial = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), Diameter = 2 * Radius * showXZProjection, Point1 = new Point3D(Center.X, -(fatXZprojection * 0.005 + 0.15), Center.Z), Point2 = new Point3D(Center.X, (fatXZprojection * 0.005 + 0.15), Center.Z) };
+                    XZProjection = new PipeVisual3D { Material = new DiffuseMaterial(LineBrush), BackMaterial = new DiffuseMaterial(LineBrush), Diameter = 2 * Radius * showXZProjection, Point1 = new Point3D(Center.X, -(fatXZprojection * 0.005 + 0.15), Center.Z), Point2 = new Point3D(Center.X, (fatXZprojection * 0.005 + 0.15), Center.Z) };
                 }
                 else if (Type == BubbleType.Cube)
                 {
                     // Here Width is the thin side, along Y.
-                    XZProjection = new BoxVisual3D { Material = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), BackMaterial = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), Length = 2 * Radius * showXZProjection, Width = 2 * (fatXZprojection * 0.005 + 0.15), Height = 2 * Radius * showXZProjection, Center = new Point3D(Center.X, 0, Center.Z) };
+                    XZProjection = new BoxVisual3D { Material = new DiffuseMaterial(LineBrush), BackMaterial = new DiffuseMaterial(LineBrush), Length = 2 * Radius * showXZProjection, Width = 2 * (fatXZprojection * 0.005 + 0.15), Height = 2 * Radius * showXZProjection, Center = new Point3D(Center.X, 0, Center.Z) };
                 }
             }
             if (showYZProjection != 0)
             {
                 if (Type == BubbleType.Sphere)
                 {
-                    YZProjection = new PipeVisual3D { Material = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), BackMaterial = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), Diameter = 2 * Radius * showYZProjection, Point1 = new Point3D(-(fatYZprojection * 0.005 + 0.15), Center.Y, Center.Z), Point2 = new Point3D((fatYZprojection * 0.005 + 0.15), Center.Y, Center.Z) };
+                    YZProjection = new PipeVisual3D { Material = new DiffuseMaterial(LineBrush), BackMaterial = new DiffuseMaterial(LineBrush), Diameter = 2 * Radius * showYZProjection, Point1 = new Point3D(-(fatYZprojection * 0.005 + 0.15), Center.Y, Center.Z), Point2 = new Point3D((fatYZprojection * 0.005 + 0.15), Center.Y, Center.Z) };
                 }
                 else if (Type == BubbleType.Cube)
                 {
                     // Here Length is the thin side, along X.
-                    YZProjection = new BoxVisual3D { Material = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), BackMaterial = new DiffuseMaterial((System.Windows.Media.Brush)LineBrush), Length = 2 * (fatYZprojection * 0.005 + 0.15), Width = 2 * Radius * showYZProjection, Height = 2 * Radius * showYZProjection, Center = new Point3D(0, Center.Y, Center.Z) };
+                    YZProjection = new BoxVisual3D { Material = new DiffuseMaterial(LineBrush), BackMaterial = new DiffuseMaterial(LineBrush), Length = 2 * (fatYZprojection * 0.005 + 0.15), Width = 2 * Radius * showYZProjection, Height = 2 * Radius * showYZProjection, Center = new Point3D(0, Center.Y, Center.Z) };
                 }
             }
 

@@ -99,7 +99,7 @@ namespace _5dchart
 
             RoutedCommand cmd = new RoutedCommand();
             cmd.InputGestures.Add(new KeyGesture(Key.T, ModifierKeys.Control));
-            Viewport3D.CommandBindings.Add(new CommandBinding(cmd, cmd_ptetet));
+            Viewport3D.CommandBindings.Add(new CommandBinding(cmd, ToggleCameraRotationMode));
         }
 
         
@@ -136,7 +136,7 @@ namespace _5dchart
                 if ((SAxis != null) && (value != SAxis.Scale))
                 {
                     SAxis.Scale = value;
-                    comboSelectionChangedS();
+                    OnBubbleSizeScaleChanged();
                 }
             }
         }
@@ -323,7 +323,7 @@ namespace _5dchart
         /// <summary>
         /// Ctrl+T toggles the camera between Turntable and Trackball rotation.
         /// </summary>
-        void cmd_ptetet(object sender, ExecutedRoutedEventArgs e)
+        void ToggleCameraRotationMode(object sender, ExecutedRoutedEventArgs e)
         {
             if (Viewport3D.CameraRotationMode == CameraRotationMode.Turntable)
             {
@@ -377,7 +377,7 @@ namespace _5dchart
             }
             else
             {
-                Trace.WriteLine(DateTime.Now + " - ChartEngine.AddAxis: Error: axis is null");
+                Trace.WriteLine(DateTime.Now + " - ChartEngine.AddRegressionPlane: Error: regression plane is null");
             }
         }
 
@@ -391,8 +391,7 @@ namespace _5dchart
             bool showXYline, bool showXZline, bool showYZline, 
             bool showXYlineProjection, bool showXZlineProjection, bool showYZlineProjection)
         {
-            DateTime now = DateTime.Now;
-            Trace.WriteLine(now.ToString() + " - ChartEngine.AddBubble no: " + no.ToString());
+            Trace.WriteLine(DateTime.Now + " - ChartEngine.AddBubble no: " + no.ToString());
 
             Bubble bbl = new Bubble(no, order, xValue, yValue, zValue, size, sizeText, color, 
                 this, name, labelColor, bubbleType, opacity, bubbleLabelType, labelSizeFactor, 
@@ -437,9 +436,9 @@ namespace _5dchart
             }
         }
 
-        private void comboSelectionChangedS()
+        private void OnBubbleSizeScaleChanged()
         {
-            Trace.WriteLine(DateTime.Now + " - ChartEngine.comboSelectionChangedS size factor: " + BubbleSizeScale.ToString());
+            Trace.WriteLine(DateTime.Now + " - ChartEngine.OnBubbleSizeScaleChanged size factor: " + BubbleSizeScale.ToString());
             RedrawBubbles();
         }
 
@@ -484,37 +483,34 @@ namespace _5dchart
         /// </summary>
         private void RedrawBubbles()
         {
-            Trace.WriteLine(DateTime.Now + " - ChartEngine.ComboSelectionChanged. calling DeleteBubbles: ");
+            Trace.WriteLine(DateTime.Now + " - ChartEngine.RedrawBubbles. calling DeleteBubbles: ");
             DeleteAllBubbles(this, null);
-            Trace.WriteLine(DateTime.Now + " - ChartEngine.ComboSelectionChanged. calling AddBubbles. BubbleSize: " + BubbleSizeScale.ToString());
+            Trace.WriteLine(DateTime.Now + " - ChartEngine.RedrawBubbles. calling AddBubbles. BubbleSize: " + BubbleSizeScale.ToString());
             if (BubbleTable != null)
                 AddBubbles(BubbleTable);
-            Trace.WriteLine(DateTime.Now + " - ChartEngine.ComboSelectionChanged. Finished.");
+            Trace.WriteLine(DateTime.Now + " - ChartEngine.RedrawBubbles. Finished.");
         }
 
         /// <summary>
         /// Repositions the axis unit labels and the bubble labels for the current camera position.
-        /// The cast to ProjectionCamera assumes the camera is a perspective or orthographic camera.
         /// </summary>
         public void viewport3D_CameraChanged(object sender, EventArgs e)
         {
             if (Viewport3D.Camera != null)
             {
                 Point3D p1 = Viewport3D.Camera.Position;
-                Vector3D lookdir = Viewport3D.Camera.LookDirection;
-                ProjectionCamera camera1 = Viewport3D.Camera as ProjectionCamera;
 
                 if (ZAxisValue != null)
                 {
-                    ZAxisValue.SetUnitLabelsPos(camera1.Position);
+                    ZAxisValue.SetUnitLabelsPos(p1);
                 }
                 if (XAxisValue != null)
                 {
-                    XAxisValue.SetUnitLabelsPos(camera1.Position);
+                    XAxisValue.SetUnitLabelsPos(p1);
                 }
                 if (YAxisValue != null)
                 {
-                    YAxisValue.SetUnitLabelsPos(camera1.Position);
+                    YAxisValue.SetUnitLabelsPos(p1);
                 }
                 SetBubblesLabelsPos();
             }
@@ -546,7 +542,7 @@ namespace _5dchart
             #region XY Projections
 
             // Sorted ascending by the drawn XY footprint (size × scale × projection factor), so
-            // each row is only tested against the larger rows after it. DrawXY walks back through
+            // each row is only tested against the larger rows after it. RaiseXYFat walks back through
             // the smaller rows before it. The sort order and the index arithmetic below depend on
             // each other.
             BubbleTable = bubblesFullTable.OrderBy(getBubbleSize).ToList();
@@ -557,7 +553,7 @@ namespace _5dchart
                 foreach (BubblesFullTable row in BubbleTable)
                 {
                     // Every row starts at fat level 1 on each call, so stacking levels from an
-                    // earlier call never carry over. DrawXY may raise this value on rows already
+                    // earlier call never carry over. RaiseXYFat may raise this value on rows already
                     // visited.
                     row.b_xy_fat = 1;
                     if (row.b_xy_projection > 0)
@@ -583,7 +579,7 @@ namespace _5dchart
                                 // radius is the cube root of (3V / 4π). For example, V = 4π·8/3 ≈
                                 // 33.51 gives a radius of 2, which is then scaled by the
                                 // projection factor.
-                                o = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row.b_xy_projection;
+                                o = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row.b_xy_projection;
                                 break;
                             default:
                                 // Any size type other than Radius or Volume stops the whole build
@@ -609,21 +605,21 @@ namespace _5dchart
                                     w = row2.b_s * this.SAxis.Scale * row2.b_xy_projection;
                                     break;
                                 case SizeAxisType.Volume:
-                                    w = (Math.Pow(row2.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row2.b_xy_projection;
+                                    w = (Math.Pow(row2.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row2.b_xy_projection;
                                     break;
                                 default:
                                     throw new ArgumentNullException("Unknown bubble size type");
                             }
                             // When a larger projection overlaps this one, the current row and
                             // every smaller row that overlaps in a chain get their fat level
-                            // raised through DrawXY. The same row may be raised once for each
+                            // raised through RaiseXYFat. The same row may be raised once for each
                             // larger neighbour it hits.
-                            if (isItersected(y1, q1, y2, q2, o, w, row.b_type, row2.b_type))
+                            if (isIntersected(y1, q1, y2, q2, o, w, row.b_type, row2.b_type))
                             {
-                                // Passing counter as the count makes DrawXY scan indices
+                                // Passing counter as the count makes RaiseXYFat scan indices
                                 // 0..counter−1. That range includes the current row itself,
                                 // because the current row's 0-based index is counter−1.
-                                DrawXY(counter, y1, y2, o, row.b_type, row.b_xy_fat);
+                                RaiseXYFat(counter, y1, y2, o, row.b_type, row.b_xy_fat);
                             }
                         }
                     }
@@ -635,7 +631,7 @@ namespace _5dchart
             #region XZ Projections
 
             // The list is sorted again by the XZ footprint, so BubbleTable now has a different
-            // order. DrawXZ indexes into this same list, so the sort must happen before the loop.
+            // order. RaiseXZFat indexes into this same list, so the sort must happen before the loop.
             BubbleTable = bubblesFullTable.OrderBy(getBubbleSizeXZ).ToList();
 
             {
@@ -657,7 +653,7 @@ namespace _5dchart
                                 o = row.b_s * this.SAxis.Scale * row.b_xz_projection;
                                 break;
                             case SizeAxisType.Volume:
-                                o = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row.b_xz_projection;
+                                o = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row.b_xz_projection;
                                 break;
                             default:
                                 throw new ArgumentNullException("Unknown bubble size type");
@@ -677,14 +673,14 @@ namespace _5dchart
                                     w = row2.b_s * this.SAxis.Scale * row2.b_xz_projection;
                                     break;
                                 case SizeAxisType.Volume:
-                                    w = (Math.Pow(row2.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row2.b_xz_projection;
+                                    w = (Math.Pow(row2.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row2.b_xz_projection;
                                     break;
                                 default:
                                     throw new ArgumentNullException("Unknown bubble size type");
                             }
-                            if (isItersected(y1, q1, y2, q2, o, w, row.b_type, row2.b_type))
+                            if (isIntersected(y1, q1, y2, q2, o, w, row.b_type, row2.b_type))
                             {
-                                DrawXZ(counter, y1, y2, o, row.b_type, row.b_xz_fat);
+                                RaiseXZFat(counter, y1, y2, o, row.b_type, row.b_xz_fat);
                             }
                         }
                     }
@@ -716,7 +712,7 @@ namespace _5dchart
                                 o = row.b_s * this.SAxis.Scale * row.b_yz_projection;
                                 break;
                             case SizeAxisType.Volume:
-                                o = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row.b_yz_projection;
+                                o = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row.b_yz_projection;
                                 break;
                             default:
                                 throw new ArgumentNullException("Unknown bubble size type");
@@ -736,14 +732,14 @@ namespace _5dchart
                                     w = row2.b_s * this.SAxis.Scale * row2.b_yz_projection;
                                     break;
                                 case SizeAxisType.Volume:
-                                    w = (Math.Pow(row2.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row2.b_yz_projection;
+                                    w = (Math.Pow(row2.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row2.b_yz_projection;
                                     break;
                                 default:
                                     throw new ArgumentNullException("Unknown bubble size type");
                             }
-                            if (isItersected(y1, q1, y2, q2, o, w, row.b_type, row2.b_type))
+                            if (isIntersected(y1, q1, y2, q2, o, w, row.b_type, row2.b_type))
                             {
-                                DrawYZ(counter, y1, y2, o, row.b_type, row.b_yz_fat);
+                                RaiseYZFat(counter, y1, y2, o, row.b_type, row.b_yz_fat);
                             }
                         }
                     }
@@ -787,7 +783,7 @@ namespace _5dchart
         /// recursion, because a raised row no longer matches the same level. Recursion depth is at
         /// most the number of rows.
         /// </summary>
-        private void DrawXY(int count, double y1, double y2, double o, int type, double fat)
+        private void RaiseXYFat(int count, double y1, double y2, double o, int type, double fat)
         {
             // count is an exclusive upper index. When count is 0 the loop does nothing.
             for (int k1 = 0; k1 <= count - 1; k1++)
@@ -804,12 +800,12 @@ namespace _5dchart
                         q3 = row.b_s * this.SAxis.Scale * row.b_xy_projection;
                         break;
                     case SizeAxisType.Volume:
-                        q3 = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row.b_xy_projection;
+                        q3 = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row.b_xy_projection;
                         break;
                     default:
                         throw new ArgumentNullException("Unknown bubble size type");
                 }
-                if (isItersected(y1, y3, y2, y4, o, q3, type, row.b_type))
+                if (isIntersected(y1, y3, y2, y4, o, q3, type, row.b_type))
                 {
                     // Matching on the same level means that only rows currently on the same
                     // stacking layer get pushed one layer up.
@@ -818,17 +814,17 @@ namespace _5dchart
                         row.b_xy_fat = row.b_xy_fat + 1;
                         // Recurses with this row's own position and footprint. Rows below k1 that
                         // overlap it are pushed up to its new level.
-                        DrawXY(k1, y3, y4, q3, row.b_type, row.b_xy_fat);
+                        RaiseXYFat(k1, y3, y4, q3, row.b_type, row.b_xy_fat);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Works the same way as DrawXY, but on the XZ plane, using b_x and b_z and the b_xz_*
+        /// Works the same way as RaiseXYFat, but on the XZ plane, using b_x and b_z and the b_xz_*
         /// fields.
         /// </summary>
-        private void DrawXZ(int count, double y1, double y2, double o, int type, double fat)
+        private void RaiseXZFat(int count, double y1, double y2, double o, int type, double fat)
         {
             for (int k1 = 0; k1 <= count - 1; k1++)
             {
@@ -844,27 +840,27 @@ namespace _5dchart
                         q3 = row.b_s * this.SAxis.Scale * row.b_xz_projection;
                         break;
                     case SizeAxisType.Volume:
-                        q3 = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row.b_xz_projection;
+                        q3 = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row.b_xz_projection;
                         break;
                     default:
                         throw new ArgumentNullException("Unknown bubble size type");
                 }
-                if (isItersected(y1, y3, y2, y4, o, q3, type, row.b_type))
+                if (isIntersected(y1, y3, y2, y4, o, q3, type, row.b_type))
                 {
                     if (row.b_xz_fat == fat)
                     {
                         row.b_xz_fat = row.b_xz_fat + 1;
-                        DrawXZ(k1, y3, y4, q3, row.b_type, row.b_xz_fat);
+                        RaiseXZFat(k1, y3, y4, q3, row.b_type, row.b_xz_fat);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Works the same way as DrawXY, but on the YZ plane, using b_y and b_z and the b_yz_*
+        /// Works the same way as RaiseXYFat, but on the YZ plane, using b_y and b_z and the b_yz_*
         /// fields.
         /// </summary>
-        private void DrawYZ(int count, double y1, double y2, double o, int type, double fat)
+        private void RaiseYZFat(int count, double y1, double y2, double o, int type, double fat)
         {
             for (int k1 = 0; k1 <= count - 1; k1++)
             {
@@ -880,17 +876,17 @@ namespace _5dchart
                         q3 = row.b_s * this.SAxis.Scale * row.b_yz_projection;
                         break;
                     case SizeAxisType.Volume:
-                        q3 = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3)) * row.b_yz_projection;
+                        q3 = (Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3)) * row.b_yz_projection;
                         break;
                     default:
                         throw new ArgumentNullException("Unknown bubble size type");
                 }
-                if (isItersected(y1, y3, y2, y4, o, q3, type, row.b_type))
+                if (isIntersected(y1, y3, y2, y4, o, q3, type, row.b_type))
                 {
                     if (row.b_yz_fat == fat)
                     {
                         row.b_yz_fat = row.b_yz_fat + 1;
-                        DrawYZ(k1, y3, y4, q3, row.b_type, row.b_yz_fat);
+                        RaiseYZFat(k1, y3, y4, q3, row.b_type, row.b_yz_fat);
                     }
                 }
             }
@@ -902,11 +898,11 @@ namespace _5dchart
         /// any other value means a square. Touching footprints do not count as overlapping, because
         /// the comparisons are strict.
         /// </summary>
-        private bool isItersected(double p1, double p2, double p3, double p4, double r1, double r2, int t1, int t2)
+        private bool isIntersected(double p1, double p2, double p3, double p4, double r1, double r2, int t1, int t2)
         {
-            if (t1 == 1) //if X is a sphere
+            if (t1 == (int)BubbleType.Sphere) //if X is a sphere
             {
-                if (t2 == 1) //and if Y is a sphere
+                if (t2 == (int)BubbleType.Sphere) //and if Y is a sphere
                 {
                     // Two circles overlap when the distance between their centres is less than r1
                     // + r2. For example, centres 6 apart with radii 3 and 4 overlap, because 7 >
@@ -944,7 +940,7 @@ namespace _5dchart
             }
             else //if X is a cube
             {
-                if (t2 == 1) //if Y is a sphere
+                if (t2 == (int)BubbleType.Sphere) //if Y is a sphere
                 {
                     double r = Math.Sqrt(Math.Pow((p2 - p1), 2) + Math.Pow((p4 - p3), 2));
                     if (((r1 + r2) > r))
@@ -1232,7 +1228,7 @@ namespace _5dchart
         private double getFootprint(BubblesFullTable row)
         {
             if (this.SAxis.Type == SizeAxisType.Volume)
-                return Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), (double)1 / 3);
+                return Math.Pow(row.b_s * this.SAxis.Scale * 3 / (4 * Math.PI), 1d / 3);
             return row.b_s * this.SAxis.Scale;
         }
 

@@ -178,7 +178,7 @@ namespace _5dchart
 			var resolutionListBox = new System.Windows.Controls.ListBox { Items = { "480x360", "800x600", "1600x1200" } };
 			resolutionListBox.SelectionChanged += resolutionListBox_SelectionChanged;
 			var resolutionDropDownButton = new Xceed.Wpf.Toolkit.DropDownButton { Content = "JPEG", DropDownContent = resolutionListBox };
-			resolutionDropDownButton.Opened += resolutionDropDownButton_SelectionChanged;
+			resolutionDropDownButton.Opened += resolutionDropDownButton_Opened;
 			chartUC1.FirstPanel.Children.Add(resolutionDropDownButton);
 			chartUC1.MouseMove += chartUC1_MouseMove;
 		}
@@ -217,19 +217,19 @@ namespace _5dchart
 			chartUC1.Arrange(new System.Windows.Rect(size));
 		}
 
-		private void resolutionDropDownButton_SelectionChanged(object a, System.Windows.RoutedEventArgs b)
+		private void resolutionDropDownButton_Opened(object sender, System.Windows.RoutedEventArgs e)
 		{
 			// Clearing the list's selection here means choosing the same resolution again still
 			// raises the list's SelectionChanged event.
-			if (a is Xceed.Wpf.Toolkit.DropDownButton)
+			if (sender is Xceed.Wpf.Toolkit.DropDownButton)
 			{
-				((System.Windows.Controls.ListBox)((Xceed.Wpf.Toolkit.DropDownButton)a).DropDownContent).SelectedItem = null;
+				((System.Windows.Controls.ListBox)((Xceed.Wpf.Toolkit.DropDownButton)sender).DropDownContent).SelectedItem = null;
 			}
 		}
 
-		private void resolutionListBox_SelectionChanged(object a, System.Windows.Controls.SelectionChangedEventArgs b)
+		private void resolutionListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
-			var listBox = a as System.Windows.Controls.ListBox;
+			var listBox = sender as System.Windows.Controls.ListBox;
 			// Clearing the selection also raises SelectionChanged with no item selected, and that
 			// call must do nothing.
 			if (listBox.SelectedItem != null)
@@ -324,9 +324,9 @@ namespace _5dchart
 			}
 		}
 
-		private void chartUC1_MouseMove(object a, System.Windows.Input.MouseEventArgs b)
+		private void chartUC1_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
 		{
-			System.Windows.Point p = b.GetPosition(chartEngine.Viewport3D);
+			System.Windows.Point p = e.GetPosition(chartEngine.Viewport3D);
 			System.Windows.Media.HitTestResult result = System.Windows.Media.VisualTreeHelper.HitTest(chartEngine.Viewport3D, p);
 			// When the pointer leaves the viewport the tooltip border is hidden. When it is over
 			// the viewport but no bubble is hit, the border keeps its last text, position and
@@ -336,7 +336,7 @@ namespace _5dchart
 				foreach (Bubble bubble in chartEngine.BubbleList)
 				{
 					// A bubble matches when either its body or its label is the hit visual.
-					if ((object)result.VisualHit == (object)bubble.VisualObj || (object)result.VisualHit == (object)bubble.Label)
+					if (result.VisualHit == bubble.VisualObj || result.VisualHit == bubble.Label)
 					{
 						System.Windows.Media.RenderOptions.SetEdgeMode(chartUC1, System.Windows.Media.EdgeMode.Aliased);
 						chartUC1.TitleText.Text = bubble.No.ToString() + ". " + bubble.Name;
@@ -356,7 +356,7 @@ namespace _5dchart
 				chartUC1.ContentBorder.Visibility = System.Windows.Visibility.Hidden;
 			}
 			// Marking the event handled stops it from bubbling to ancestor elements.
-			b.Handled = true;
+			e.Handled = true;
 		}
 	}
 }
