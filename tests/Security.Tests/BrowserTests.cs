@@ -16,7 +16,7 @@ namespace Security.Tests
 {
 	// There is no COM here: the WebBrowser control never loads and urlmon is missing, so the static
 	// registration finds no URL moniker session. What runs is BrowserHost's own protocol path:
-	// Registry, then ProtocolHandler.Start over the registered LicenseCheck, then Read.
+	// Registry, then ProtocolHandler.Start over the registered HttpProtocolHandler, then Read.
 	public class BrowserTests
 	{
 		static readonly Type Host = typeof(BrowserHost);
@@ -40,7 +40,7 @@ namespace Security.Tests
 		}
 
 		// An HTTP server on this machine that answers one request with the status and a page; url
-		// names it under LicenseCheck's protocol.
+		// names it under HttpProtocolHandler's protocol.
 		static HttpListener ServeOnce(HttpStatusCode status, out string url)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -72,8 +72,8 @@ namespace Security.Tests
 		[Fact]
 		public void StaticRegistrationFillsRegistryWithBothProtocols()
 		{
-			Assert.IsType<ProtocolHandlerA>(BrowserHost.Registry[LicenseStrings.GetString(536)]);
-			Assert.IsType<LicenseCheck>(BrowserHost.Registry[LicenseStrings.GetString(537)]);
+			Assert.IsType<ResourceProtocolHandler>(BrowserHost.Registry[LicenseStrings.GetString(536)]);
+			Assert.IsType<HttpProtocolHandler>(BrowserHost.Registry[LicenseStrings.GetString(537)]);
 		}
 
 		// Before CreateSink has connected the events, nothing navigates: an empty Url queues the
@@ -106,7 +106,7 @@ namespace Security.Tests
 		}
 
 		[Fact]
-		public void ProtocolHandlerReadsLicenseCheckContentOverHttp()
+		public void ProtocolHandlerReadsHttpProtocolHandlerContentOverHttp()
 		{
 			string url;
 			HttpListener listener = ServeOnce(HttpStatusCode.OK, out url);

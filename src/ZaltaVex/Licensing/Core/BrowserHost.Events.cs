@@ -43,14 +43,14 @@ namespace ZaltaVex.Licensing.Core {
    
    internal delegate void TextHandler(object sender, string text);
    
-   internal delegate void ProgressHandler2(object sender, int progress, int progressMax);
+   internal delegate void ProgressChangedHandler(object sender, int progress, int progressMax);
    
    internal delegate void CommandHandler(object sender, BrowserHost.NavigationCapability capability, bool enable);
    
-   internal delegate void SecureLockHandler2(object sender, BrowserHost.SecurityLevel level);
+   internal delegate void SecureLockChangedHandler(object sender, BrowserHost.SecurityLevel level);
    
    /// <summary>
    /// A true result cancels the navigation.
    /// </summary>
-   internal delegate bool NavigatingHandler2(object sender, string url, string targetFrameName, byte[] postData, string headers);
+   internal delegate bool BeforeNavigateHandler(object sender, string url, string targetFrameName, byte[] postData, string headers);
 }

@@ -12,7 +12,7 @@ namespace ZaltaVex.Licensing.Core {
       /// is also registered with it, so the browser asks infoFactory for its ProtocolHandler.
       /// Without urlmon (outside Windows) there is no session.
       /// </summary>
-      static void cfy(string protocol, IProtocolRegistration handler) {
+      static void RegisterProtocol(string protocol, IProtocolRegistration handler) {
          Registry[protocol] = handler;
          ISession session;
          try {
@@ -28,7 +28,7 @@ namespace ZaltaVex.Licensing.Core {
       /// <summary>
       /// Until CreateSink has connected the events, the URL waits in PendingUrl.
       /// </summary>
-      void cgb(string url) {
+      void Navigate(string url) {
          if (SinkCookie == null) {
             PendingUrl = url;
             return;
@@ -55,29 +55,29 @@ namespace ZaltaVex.Licensing.Core {
          /// takes the URL and 0 elsewhere. Other options are left to urlmon's default.
          /// </summary>
          uint IProtocolInfo.QueryInfo(string url, uint queryOption, uint queryFlags, IntPtr buffer, uint bufferLength, ref uint resultLength, uint reserved) {
-            if (queryOption != 7) return HrCodes.HrError6;
+            if (queryOption != 7) return HrCodes.HrQueryOptionUnknown;
             Uri uri;
             byte[] answer = FindHandler(url, out uri) != null ? OneBytes : ZeroBuffer;
             resultLength = (uint) answer.Length;
             if (bufferLength < answer.Length) return HrCodes.HrFalse;
             Marshal.Copy(answer, 0, buffer, answer.Length);
-            return 0;
+            return HrCodes.HrOk;
          }
       }
       
       private sealed partial class ProtocolHandler {
          /// <summary>
-         /// An unknown protocol, a refused URL or a handler with no content gives HrError5
-         /// (object not found). Otherwise the sink learns that data is ready, and Read delivers it.
+         /// An unknown protocol, a refused URL or a handler with no content gives
+         /// HrObjectNotFound. Otherwise the sink learns that data is ready, and Read delivers it.
          /// </summary>
          uint IProtocol.Start(string url, IProtocolSink sink, IBindInfo bindInfo, uint flags, IntPtr reserved) {
             this.sink = sink;
             Uri uri;
             IProtocolRegistration handler = FindHandler(url, out uri);
             if (handler != null) Content = handler.GetContent(uri);
-            if (Content == null) return HrCodes.HrError5;
+            if (Content == null) return HrCodes.HrObjectNotFound;
             sink.ReportData(1, 0, 100);
-            return 0;
+            return HrCodes.HrOk;
          }
       }
    }

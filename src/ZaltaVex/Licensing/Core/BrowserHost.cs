@@ -22,14 +22,14 @@ namespace ZaltaVex.Licensing.Core {
       internal string PendingUrl;
       internal AxHost.ConnectionPointCookie SinkCookie;
       internal TextHandler StatusTextHandler;
-      internal ProgressHandler2 ProgressHandler;
+      internal ProgressChangedHandler ProgressHandler;
       internal CommandHandler CommandStateHandler;
-      internal EventHandler DocumentCompleteHandler;
+      internal EventHandler DownloadCompleteHandler;
       internal EventHandler QuitHandler;
       internal TextHandler TitleHandler;
       internal TextHandler PropertyHandler;
-      internal SecureLockHandler2 SecureLockHandler;
-      internal NavigatingHandler2 NavigatingHandler;
+      internal SecureLockChangedHandler SecureLockHandler;
+      internal BeforeNavigateHandler NavigatingHandler;
       /// <summary>
       /// These flags change only in the command-state callback, and only while a
       /// CommandStateChanged subscriber exists. With no subscriber they keep their previous value.
@@ -51,7 +51,7 @@ namespace ZaltaVex.Licensing.Core {
          remove { StatusTextHandler -= value; }
       }
       
-      public event ProgressHandler2 ProgressChanged {
+      public event ProgressChangedHandler ProgressChanged {
          add { ProgressHandler += value; }
          remove { ProgressHandler -= value; }
       }
@@ -61,9 +61,9 @@ namespace ZaltaVex.Licensing.Core {
          remove { CommandStateHandler -= value; }
       }
       
-      public event EventHandler DocumentComplete {
-         add { DocumentCompleteHandler += value; }
-         remove { DocumentCompleteHandler -= value; }
+      public event EventHandler DownloadComplete {
+         add { DownloadCompleteHandler += value; }
+         remove { DownloadCompleteHandler -= value; }
       }
       
       public event EventHandler Quit {
@@ -81,12 +81,12 @@ namespace ZaltaVex.Licensing.Core {
          remove { PropertyHandler -= value; }
       }
       
-      public event SecureLockHandler2 SecureLockChanged {
+      public event SecureLockChangedHandler SecureLockChanged {
          add { SecureLockHandler += value; }
          remove { SecureLockHandler -= value; }
       }
       
-      public event NavigatingHandler2 BeforeNavigate {
+      public event BeforeNavigateHandler BeforeNavigate {
          add { NavigatingHandler += value; }
          remove { NavigatingHandler -= value; }
       }
@@ -98,13 +98,13 @@ namespace ZaltaVex.Licensing.Core {
       [DllImport("urlmon", EntryPoint="CoInternetGetSession")]
       private static extern int CoInternetGetSession(uint mode, out ISession session, uint reserved);
       /// <summary>
-      /// This runs once, before the type is first used. Registry is created before the two cfy
-      /// calls so that it already exists when they run.
+      /// This runs once, before the type is first used. Registry is created before the two
+      /// RegisterProtocol calls so that it already exists when they run.
       /// </summary>
       static BrowserHost() {
          Registry = new Hashtable();
-         cfy(LicenseStrings.GetString(536), new ProtocolHandlerA());
-         cfy(LicenseStrings.GetString(537), new LicenseCheck());
+         RegisterProtocol(LicenseStrings.GetString(536), new ResourceProtocolHandler());
+         RegisterProtocol(LicenseStrings.GetString(537), new HttpProtocolHandler());
       }
       
       [Browsable(false)]
@@ -118,10 +118,10 @@ namespace ZaltaVex.Licensing.Core {
          }
          
          set {
-            string key = value;
+            string url = value;
             // Null or empty input is replaced by the same fixed target that WriteHtml loads first.
-            if (value == null || value.ToString().Length == 0) key = LicenseStrings.GetString(540);
-            cgb(key);
+            if (value == null || value.Length == 0) url = LicenseStrings.GetString(540);
+            Navigate(url);
          }
       }
       
@@ -149,7 +149,7 @@ namespace ZaltaVex.Licensing.Core {
          // Connects this instance as the IBrowserEvents sink. A URL queued before the sink existed
          // is navigated only after this, so the events from that navigation reach the handlers.
          SinkCookie = new AxHost.ConnectionPointCookie(ControlObject, this, typeof(IBrowserEvents)); 
-         if (PendingUrl != null) cgb(PendingUrl);
+         if (PendingUrl != null) Navigate(PendingUrl);
       }
 
       protected override void DetachSink() {
@@ -169,7 +169,7 @@ namespace ZaltaVex.Licensing.Core {
          if (hadFocus) this.SelectNextControl(this, true, true, true, true);
          // Loads the same default target as an empty Url, then suspends rendering before the
          // document object is fetched.
-         cgb(LicenseStrings.GetString(540));
+         Navigate(LicenseStrings.GetString(540));
          SuspendRendering();
          object document = ControlType.InvokeMember(LicenseStrings.GetString(541), BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty, null, ControlObject, new object[0]);
          Type documentType = document.GetType();
@@ -214,17 +214,17 @@ namespace ZaltaVex.Licensing.Core {
          }
       }
       
-      public void SetFlagCommand(bool enable) {
-         // true sends SecondFlag and false sends FirstFlag, both with Command6. ClearFlagCommand
-         // is the false case.
-         this.ExecCommand(BrowserCommand.Command6, enable ? NavigateOptions.SecondFlag : NavigateOptions.FirstFlag);
+      public void Print(bool withoutPrompt) {
+         // true prints without asking the user and false shows the print dialog first.
+         // PrintWithPrompt is the false case.
+         this.ExecCommand(BrowserCommand.Print, withoutPrompt ? ExecOptions.DontPromptUser : ExecOptions.PromptUser);
       }
       
-      public void ClearFlagCommand() {
-         this.SetFlagCommand(false);
+      public void PrintWithPrompt() {
+         this.Print(false);
       }
       
-      public void ExecCommand(BrowserCommand command, NavigateOptions options) {
+      public void ExecCommand(BrowserCommand command, ExecOptions options) {
          // The two trailing Type.Missing values fill optional parameters of the late-bound call.
          // Unlike the navigation helpers this has no catch, so failures reach the caller,
          // including calls made before attach.
@@ -263,7 +263,7 @@ namespace ZaltaVex.Licensing.Core {
       }
       
       void IBrowserEvents.DownloadComplete() {
-         if (DocumentCompleteHandler != null) DocumentCompleteHandler(this, EventArgs.Empty);
+         if (DownloadCompleteHandler != null) DownloadCompleteHandler(this, EventArgs.Empty);
       }
       
       void IBrowserEvents.TitleChange(string text) {
@@ -295,7 +295,7 @@ namespace ZaltaVex.Licensing.Core {
       }
       
       /// <summary>
-      /// HrOk and HrFalse are success results. Every HrError value is above 2147483647, so its high
+      /// HrOk and HrFalse are success results. Every other value is above 2147483647, so its high
       /// bit is set and COM treats it as a failure.
       /// </summary>
       private struct HrCodes {
@@ -303,17 +303,17 @@ namespace ZaltaVex.Licensing.Core {
          
          internal const uint HrFalse = 1u;
          
-         internal const uint HrError1 = 2147483658u;
+         internal const uint HrPending = 2147483658u;
          
-         internal const uint HrError2 = 2147500034u;
+         internal const uint HrNoInterface = 2147500034u;
          
-         internal const uint HrError3 = 2147746064u;
+         internal const uint HrNoAggregation = 2147746064u;
          
-         internal const uint HrError4 = 2148270097u;
+         internal const uint HrDefaultAction = 2148270097u;
          
-         internal const uint HrError5 = 2148270086u;
+         internal const uint HrObjectNotFound = 2148270086u;
          
-         internal const uint HrError6 = 2148270099u;
+         internal const uint HrQueryOptionUnknown = 2148270099u;
       }
       
       [Guid("12A06489-7498-4492-BB48-12D35A470AE9")]
@@ -334,39 +334,40 @@ namespace ZaltaVex.Licensing.Core {
          
          uint IObjectFactory.CreateInstance(IntPtr outer, ref Guid interfaceId, out IntPtr instance) {
             instance = IntPtr.Zero;
-            // Aggregation is refused: a non-null outer unknown returns HrError3 and leaves
+            // Aggregation is refused: a non-null outer unknown returns HrNoAggregation and leaves
             // instance zero.
-            if (outer != IntPtr.Zero) return HrCodes.HrError3;
+            if (outer != IntPtr.Zero) return HrCodes.HrNoAggregation;
             instance = IntPtr.Zero;
             // GenerateGuidForType on a ComImport interface yields its Guid attribute. Each
-            // IProtocol request gets a new ProtocolHandler, and any other interface gets HrError2.
+            // IProtocol request gets a new ProtocolHandler, and any other interface gets
+            // HrNoInterface.
             if (interfaceId == Marshal.GenerateGuidForType(typeof(IProtocol))) {
                ProtocolHandler handler = new ProtocolHandler();
                instance = Marshal.GetComInterfaceForObject(handler, typeof(IProtocol));
-               return 0;
+               return HrCodes.HrOk;
             }
-            return HrCodes.HrError2;
+            return HrCodes.HrNoInterface;
          }
          
          uint IObjectFactory.LockServer(bool lockServer) {
             // No lock count is kept; the call always reports success.
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocolInfo.ParseUrl(string url, uint parseAction, uint parseFlags, IntPtr result, uint resultLength, out uint resultSize, uint reserved) {
-            // All three URL services return HrError4 and produce no output. resultSize is zeroed
+            // All three URL services return HrDefaultAction and produce no output. resultSize is zeroed
             // so the out value is defined.
             resultSize = 0;
-            return HrCodes.HrError4;
+            return HrCodes.HrDefaultAction;
          }
          
          uint IProtocolInfo.CombineUrl(string baseUrl, string relativeUrl, uint combineFlags, IntPtr result, uint resultLength, out uint resultSize, uint reserved) {
             resultSize = 0;
-            return HrCodes.HrError4;
+            return HrCodes.HrDefaultAction;
          }
          
          uint IProtocolInfo.CompareUrls(string firstUrl, string secondUrl, uint compareFlags) {
-            return HrCodes.HrError4;
+            return HrCodes.HrDefaultAction;
          }
       }
       
@@ -390,11 +391,11 @@ namespace ZaltaVex.Licensing.Core {
          /// Continue, Abort, Suspend and Resume do nothing and report success.
          /// </summary>
          uint IProtocol.Continue(IntPtr protocolData) {
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.Abort(uint reason, uint options) {
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.Terminate(uint options) {
@@ -404,21 +405,21 @@ namespace ZaltaVex.Licensing.Core {
                Content.Close();
                Content = null;
             }
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.Suspend() {
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.Resume() {
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.Read(IntPtr buffer, uint count, out uint bytesRead) {
             if (Content == null) {
                bytesRead = 0;
-               return 1;
+               return HrCodes.HrFalse;
             }
             // For example, a count of 20000 is clamped to 8192. If the stream then yields 8192
             // bytes the result is 0, and if it yields 3000 the result is 1.
@@ -435,24 +436,24 @@ namespace ZaltaVex.Licensing.Core {
                Content = null;
             }
             if (bytesRead >= count)
-               return 0;
+               return HrCodes.HrOk;
             else
-               return 1;
+               return HrCodes.HrFalse;
          }
          
          uint IProtocol.Seek(long move, uint origin, out ulong newPosition) {
             // Seeking is not supported: the position is reported as 0 and success is returned
             // without moving Content.
             newPosition = 0;
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.LockRequest(uint options) {
-            return 0;
+            return HrCodes.HrOk;
          }
          
          uint IProtocol.UnlockRequest() {
-            return 0;
+            return HrCodes.HrOk;
          }
       }
       
@@ -462,7 +463,7 @@ namespace ZaltaVex.Licensing.Core {
          
          Back = 2,
          
-         Unknown = -1
+         UpdateCommands = -1
       }
       
       public enum SecurityLevel {
@@ -470,141 +471,141 @@ namespace ZaltaVex.Licensing.Core {
          
          MixedSecurity = 1,
          
-         Secure40Bit = 2,
+         SecureUnknownBits = 2,
          
-         Secure56Bit = 3,
+         Secure40Bit = 3,
          
-         Secure128Bit = 4,
+         Secure56Bit = 4,
          
-         FortyBitFallback = 5,
+         SecureFortezza = 5,
          
-         UnknownSecurity = 6
+         Secure128Bit = 6
       }
       
-      public enum NavigateOptions {
-         None = 0,
+      public enum ExecOptions {
+         DoDefault = 0,
          
-         SecondFlag = 2,
+         DontPromptUser = 2,
          
-         FirstFlag = 1,
+         PromptUser = 1,
          
-         BothFlags = 3
+         ShowHelp = 3
       }
       
       public enum BrowserCommand {
-         Command46 = 46,
+         AllowUILessSaveAs = 46,
          
-         Command18 = 18,
+         ClearSelection = 18,
          
-         Command45 = 45,
+         Close = 45,
          
-         Command12 = 12,
+         Copy = 12,
          
-         Command11 = 11,
+         Cut = 11,
          
-         Command33 = 33,
+         Delete = 33,
          
-         Command47 = 47,
+         DontDownloadCss = 47,
          
-         Command36 = 36,
+         EnableInteraction = 36,
          
-         Command32 = 32,
+         Find = 32,
          
-         Command57 = 57,
+         FocusViewControls = 57,
          
-         Command58 = 58,
+         FocusViewControlsQuery = 58,
          
-         Command52 = 52,
+         GetPrintTemplate = 52,
          
-         Command20 = 20,
+         GetZoomRange = 20,
          
-         Command24 = 24,
+         HideToolbars = 24,
          
-         Command34 = 34,
+         HttpEquiv = 34,
          
-         Command35 = 35,
+         HttpEquivDone = 35,
          
-         Command2 = 2,
+         New = 2,
          
-         Command31 = 31,
+         OnToolbarActivated = 31,
          
-         Command37 = 37,
+         OnUnload = 37,
          
-         Command1 = 1,
+         Open = 1,
          
-         Command55 = 55,
+         PageActionBlocked = 55,
          
-         Command56 = 56,
+         PageActionUIQuery = 56,
          
-         Command8 = 8,
+         PageSetup = 8,
          
-         Command13 = 13,
+         Paste = 13,
          
-         Command14 = 14,
+         PasteSpecial = 14,
          
-         Command39 = 39,
+         PreRefresh = 39,
          
-         Command6 = 6,
+         Print = 6,
          
-         Command49 = 49,
+         Print2 = 49,
          
-         Command7 = 7,
+         PrintPreview = 7,
          
-         Command50 = 50,
+         PrintPreview2 = 50,
          
-         Command10 = 10,
+         Properties = 10,
          
-         Command38 = 38,
+         PropertyBag2 = 38,
          
-         Command16 = 16,
+         Redo = 16,
          
-         Command22 = 22,
+         Refresh = 22,
          
-         Command3 = 3,
+         Save = 3,
          
-         Command4 = 4,
+         SaveAs = 4,
          
-         Command5 = 5,
+         SaveCopyAs = 5,
          
-         Command17 = 17,
+         SelectAll = 17,
          
-         Command29 = 29,
+         SetDownloadState = 29,
          
-         Command51 = 51,
+         SetPrintTemplate = 51,
          
-         Command25 = 25,
+         SetProgressMax = 25,
          
-         Command26 = 26,
+         SetProgressPos = 26,
          
-         Command27 = 27,
+         SetProgressText = 27,
          
-         Command28 = 28,
+         SetTitle = 28,
          
-         Command42 = 42,
+         ShowFind = 42,
          
-         Command41 = 41,
+         ShowMessage = 41,
          
-         Command59 = 59,
+         ShowPageActionMenu = 59,
          
-         Command43 = 43,
+         ShowPageSetup = 43,
          
-         Command44 = 44,
+         ShowPrint = 44,
          
-         Command40 = 40,
+         ShowScriptError = 40,
          
-         Command9 = 9,
+         Spell = 9,
          
-         Command23 = 23,
+         Stop = 23,
          
-         Command30 = 30,
+         StopDownload = 30,
          
-         Command15 = 15,
+         Undo = 15,
          
-         Command21 = 21,
+         UpdateCommands = 21,
          
-         Command48 = 48,
+         UpdatePageStatus = 48,
          
-         Command19 = 19
+         Zoom = 19
       }
       
       [ComImport]

@@ -14,7 +14,7 @@ namespace ZaltaVex.Licensing.Core
 	/// </summary>
 	internal interface IProtocolRegistration
 	{
-		string EndpointUrl { get; }
+		string ProtocolName { get; }
 		bool IsEnabled { get; }
 		bool ValidateUri(Uri uri);
 		Stream GetContent(Uri uri);
@@ -23,9 +23,9 @@ namespace ZaltaVex.Licensing.Core
 	/// Serves this assembly's manifest resources; the URL after its protocol name and any slashes
 	/// names the resource, and an unknown name gives null.
 	/// </summary>
-	internal sealed class ProtocolHandlerA : IProtocolRegistration
+	internal sealed class ResourceProtocolHandler : IProtocolRegistration
 	{
-		public string EndpointUrl => LicenseStrings.GetString(536);
+		public string ProtocolName => LicenseStrings.GetString(536);
 		public bool IsEnabled => true;
 		public bool ValidateUri(Uri uri)
 		{
@@ -37,13 +37,13 @@ namespace ZaltaVex.Licensing.Core
 			return GetType().Assembly.GetManifestResourceStream(uri.OriginalString.Substring(uri.Scheme.Length + 1).TrimStart('/'));
 		}
 	}
-	internal sealed class LicenseCheck : IProtocolRegistration
+	internal sealed class HttpProtocolHandler : IProtocolRegistration
 	{
-		public LicenseCheck()
+		public HttpProtocolHandler()
 		{
 			Bootstrapper.EnsureInitialized();
 		}
-		public string EndpointUrl => LicenseStrings.GetString(537);
+		public string ProtocolName => LicenseStrings.GetString(537);
 		public bool IsEnabled => true;
 		public bool ValidateUri(Uri uri)
 		{
@@ -66,7 +66,7 @@ namespace ZaltaVex.Licensing.Core
 				return null;
 			}
 		}
-		static LicenseCheck()
+		static HttpProtocolHandler()
 		{
 			Bootstrapper.EnsureInitialized();
 		}
