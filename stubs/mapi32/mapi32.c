@@ -35,7 +35,7 @@ typedef struct
 	int32_t position;
 	const char *path_name;
 	const char *file_name;
-	int32_t extra;
+	int32_t file_type;
 } MapiFileDescriptor;
 
 typedef struct
@@ -43,9 +43,9 @@ typedef struct
 	uint32_t reserved;
 	const char *subject;
 	const char *body;
-	const char *conversation_id;
 	const char *message_type;
 	const char *date_received;
+	const char *conversation_id;
 	uint32_t flags;
 	MapiRecipient *originator;
 	uint32_t recip_count;

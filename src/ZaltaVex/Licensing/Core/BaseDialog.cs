@@ -114,9 +114,9 @@ namespace ZaltaVex.Licensing.Core
 
 	internal static class TextFormatter
 	{
-		public static string Format(string pattern, IFormatProvider format, string[] values)
+		public static string Format(string pattern, IFormatProvider provider, string[] values)
 		{
-			return String.Format(format, pattern, values);
+			return String.Format(provider, pattern, values);
 		}
 	}
 

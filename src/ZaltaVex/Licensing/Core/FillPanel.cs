@@ -8,7 +8,7 @@ internal sealed class FillPanel : ContainerPanelBase
 	/// Initializes a new instance of the <see cref="FillPanel"/> class
 	/// </para>
 	/// </summary>
-	public FillPanel() : base((LicenseBase)null)
+	public FillPanel() : base(null)
 	{
 		// Passes a null license to the base and fills its parent. InitializeLayout adds nothing.
 		this.Dock = DockStyle.Fill;

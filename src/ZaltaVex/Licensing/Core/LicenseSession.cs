@@ -32,29 +32,29 @@ namespace ZaltaVex.Licensing.Core
 		{
 			add
 			{
-				EventHandler eventHandler = ChangedHandler;
-				EventHandler eventHandler2;
+				EventHandler current = ChangedHandler;
+				EventHandler previous;
 				// Retries until no other thread swapped the delegate between the read and the
 				// exchange, so concurrent subscriptions are not lost.
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange(ref ChangedHandler, value2, eventHandler2);
+					previous = current;
+					EventHandler combined = (EventHandler)Delegate.Combine(previous, value);
+					current = Interlocked.CompareExchange(ref ChangedHandler, combined, previous);
 				}
-				while (eventHandler != eventHandler2);
+				while (current != previous);
 			}
 			remove
 			{
-				EventHandler eventHandler = ChangedHandler;
-				EventHandler eventHandler2;
+				EventHandler current = ChangedHandler;
+				EventHandler previous;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange(ref ChangedHandler, value2, eventHandler2);
+					previous = current;
+					EventHandler remaining = (EventHandler)Delegate.Remove(previous, value);
+					current = Interlocked.CompareExchange(ref ChangedHandler, remaining, previous);
 				}
-				while (eventHandler != eventHandler2);
+				while (current != previous);
 			}
 		}
 

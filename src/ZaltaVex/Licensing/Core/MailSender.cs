@@ -21,7 +21,7 @@ internal sealed class MailSender
 	private sealed class MapiNative
 	{
 		[DllImport("mapi32", EntryPoint = "MAPISendMail", CharSet = CharSet.Ansi, SetLastError = true)]
-		public static extern int MAPISendMail(IntPtr session, IntPtr hwnd, ref MapiMessage message, int flg, int rsv);
+		public static extern int MAPISendMail(IntPtr session, IntPtr hwnd, ref MapiMessage message, int flags, int reserved);
 
 		private MapiNative()
 		{
@@ -33,9 +33,9 @@ internal sealed class MailSender
 			internal uint		Reserved;
 			internal string		Subject;
 			internal string		Body;
-			internal string		ConversationId;
 			internal string		MessageType;
 			internal string		DateReceived;
+			internal string		ConversationId;
 			internal uint		Flags;
 			internal IntPtr		OriginatorPtr;
 			internal uint		RecipientCount;
@@ -52,7 +52,7 @@ internal sealed class MailSender
 			internal int		Position;
 			internal string		PathName;	// full
 			internal string		FileName;	// name
-			internal int		Extra;
+			internal int		FileType;
 		}
 
 		[StructLayout(LayoutKind.Sequential)]
@@ -61,8 +61,8 @@ internal sealed class MailSender
 			internal uint		Reserved;
 			internal uint		RecipientClass;
 			internal string		RecipientName;		// name
-			internal string		Address;	// display recipient
-			internal uint		RecipientFlags;
+			internal string		Address;	// address
+			internal uint		EntryIdSize;
 			internal IntPtr		EntryIdPtr;
 		}
 	}
@@ -96,7 +96,7 @@ internal sealed class MailSender
 			recip.RecipientName = recipient;
 			// The "SMTP:" prefix gives the client an explicit address type.
 			recip.Address = "SMTP:" + recipient;
-			recip.RecipientFlags = 0;
+			recip.EntryIdSize = 0;
 			recip.EntryIdPtr = IntPtr.Zero;
 
 			int					recipsize = Marshal.SizeOf(recip);
@@ -110,7 +110,7 @@ internal sealed class MailSender
 				file.Reserved = 0;
 				file.Flags = 0;
 				// -1 leaves placement of the attachment to the mail client.
-				file.Position = unchecked((int)0xFFFFFFFF);
+				file.Position = -1;
 				// The shown name comes from the attachment path even when the content is written
 				// to a temporary file.
 				file.FileName = Path.GetFileName(attachment);
@@ -126,7 +126,7 @@ internal sealed class MailSender
 				}
 				else
 					file.PathName = Path.GetFullPath(attachment);
-				file.Extra = 0;
+				file.FileType = 0;
 
 				message.FilesPtr = Marshal.AllocHGlobal(Marshal.SizeOf(file));
 				Marshal.StructureToPtr(file, message.FilesPtr, false);
@@ -147,15 +147,13 @@ internal sealed class MailSender
 			if (lerr != 0)
 				Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
 		}
-		catch (System.Runtime.InteropServices.COMException ex)
+		catch (System.Runtime.InteropServices.COMException)
 		{
-			if (ex != null)
-				return false;
+			return false;
 		}
-		catch (System.IO.FileNotFoundException ex)
+		catch (System.IO.FileNotFoundException)
 		{
-			if (ex != null)
-				return false;
+			return false;
 		}
 		return true;
 	}

@@ -112,16 +112,16 @@ internal sealed partial class ProductVersion :
 	/// Otherwise tokens fill build, then revision, then the suffix. Example: "2.1 R5" gives 2, 1,
 	/// build -1, revision 5. "3.0.4506.10 beta" gives 3, 0, 4506, 10 with suffix "beta".
 	/// </summary>
-	public void ParseVersion(string a)
+	public void ParseVersion(string text)
 	{
 		// Reset first so no part survives from a previous parse.
 		MajorValue = MinorValue = BuildValue = RevisionValue = -1;
 		BuildName = SuffixText = null;
-		SourceText = a;
+		SourceText = text;
 
-		if (a != null && a.Length > 0)
+		if (text != null && text.Length > 0)
 		{
-			string[]	subv = a.Split(new char[]{'.', ' ', '\t'});
+			string[]	subv = text.Split(new char[]{'.', ' ', '\t'});
 			try
 			{
 				for (int n = 0; n < subv.Length; n++)
@@ -178,7 +178,7 @@ internal sealed partial class ProductVersion :
 			{
 				// Any conversion failure is rethrown as a LicenseException carrying the original
 				// text.
-				throw new LicenseException(LicenseStrings.GetString(1656), ex, new object[] { a });
+				throw new LicenseException(LicenseStrings.GetString(1656), ex, new object[] { text });
 			}
 		}
 	}
@@ -371,14 +371,14 @@ internal sealed partial class ProductVersion :
 	/// <remarks>
 	/// This method adds the ability to compare version objects without the need to cast the IComparable argument.
 	/// </remarks>
-	public int CompareWithVersionInfo(ProductVersion a)
+	public int CompareWithVersionInfo(ProductVersion other)
 	{
-		return CompareTo(a as object);
+		return CompareTo(other);
 	}
 
-	public int CompareWithVersion(System.Version a)
+	public int CompareWithVersion(System.Version version)
 	{
-		return CompareTo(a as object);
+		return CompareTo(version);
 	}
 
 	public System.Version ToSystemVersion()

@@ -61,14 +61,14 @@ internal sealed partial class ResourceLocalizer
 	{
 		try
 		{
-			return LookupResourceString2(text, trace, wholeTrace, param);
+			return LookupResourceStringCore(text, trace, wholeTrace, param);
 		}
 		catch (NullReferenceException) { }
 		return text;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private string LookupResourceString2(string text, System.Diagnostics.StackTrace trace, bool wholeTrace, object[] param)
+	private string LookupResourceStringCore(string text, System.Diagnostics.StackTrace trace, bool wholeTrace, object[] param)
 	{
 		StackFrame[]	stack = trace.GetFrames();
 		// In case we can't get the stack for any reason
@@ -204,9 +204,9 @@ internal sealed partial class ResourceLocalizer
 		return String.Format(s, param);
 	}
 
-	private static string GetName(Assembly assball)
+	private static string GetName(Assembly assembly)
 	{
-		string		name = assball.FullName;
+		string		name = assembly.FullName;
 		name = name.Substring(0, name.IndexOf(',')).Trim();
 
 		name = name.Replace(' ', '_');
@@ -237,12 +237,12 @@ internal sealed partial class ResourceLocalizer
 	private static Assembly GetAssemblyFromStack(StackFrame[] stack, ref int index)
 	{
 		Assembly		found = null;
-		Assembly		curAss = Assembly.GetExecutingAssembly();
+		Assembly		thisAssembly = Assembly.GetExecutingAssembly();
 
 		while (index < stack.Length)
 		{
 			found = GetAssemblyFromStackIndex(stack, index);
-			if (found == null || found == curAss)
+			if (found == null || found == thisAssembly)
 				index++;
 			else
 				return found;
@@ -435,9 +435,9 @@ internal sealed partial class ResourceLocalizer
 		LookupResourceStrings(target, replace, wholeTrace, already, null, param);
 	}
 
-	public static bool IsLocalizationKey(string a)
+	public static bool IsLocalizationKey(string text)
 	{
-		if (a != null && a.Length > 1 && a[0] == '#')
+		if (text != null && text.Length > 1 && text[0] == '#')
 			return true;
 		return false;
 	}

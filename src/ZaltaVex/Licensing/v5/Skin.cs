@@ -337,15 +337,15 @@ namespace ZaltaVex.Licensing.v5
 					writer.WriteAttributeString("EdgeTopHeight", XmlConvert.ToString(this._edgeTopHeight));
 				if (this._edgeBottomHeight != 1)
 					writer.WriteAttributeString("EdgeBottomHeight", XmlConvert.ToString(this._edgeBottomHeight));
-				if (this._edgeScalingLeft != 0)
+				if (this._edgeScalingLeft != EdgeScaling.Stretch)
 					writer.WriteAttributeString("EdgeScalingLeft", XmlConvert.ToString((int) this._edgeScalingLeft));
-				if (this._edgeScalingRight != 0)
+				if (this._edgeScalingRight != EdgeScaling.Stretch)
 					writer.WriteAttributeString("EdgeScalingRight", XmlConvert.ToString((int) this._edgeScalingRight));
-				if (this._edgeScalingTop != 0)
+				if (this._edgeScalingTop != EdgeScaling.Stretch)
 					writer.WriteAttributeString("EdgeScalingTop", XmlConvert.ToString((int) this._edgeScalingTop));
-				if (this._edgeScalingBottom != 0)
+				if (this._edgeScalingBottom != EdgeScaling.Stretch)
 					writer.WriteAttributeString("EdgeScalingBottom", XmlConvert.ToString((int) this._edgeScalingBottom));
-				if (this._edgeScalingCenter != 0)
+				if (this._edgeScalingCenter != EdgeScaling.Stretch)
 					writer.WriteAttributeString("EdgeScalingCenter", XmlConvert.ToString((int) this._edgeScalingCenter));
 				if (this._textOffsetX != 0)
 					writer.WriteAttributeString("TextOffsetX", XmlConvert.ToString(this._textOffsetX));
@@ -396,11 +396,11 @@ namespace ZaltaVex.Licensing.v5
 				|| this._edgeRightWidth != 1
 				|| this._edgeTopHeight != 1 
 				|| this._edgeBottomHeight != 1 
-				|| this._edgeScalingLeft != 0 
-				|| this._edgeScalingRight != 0 
-				|| this._edgeScalingTop != 0 
-				|| this._edgeScalingBottom != 0 
-				|| this._edgeScalingCenter != 0 
+				|| this._edgeScalingLeft != EdgeScaling.Stretch 
+				|| this._edgeScalingRight != EdgeScaling.Stretch 
+				|| this._edgeScalingTop != EdgeScaling.Stretch 
+				|| this._edgeScalingBottom != EdgeScaling.Stretch 
+				|| this._edgeScalingCenter != EdgeScaling.Stretch 
 				|| this._textOffsetX != 0 
 				|| this._textOffsetY != 0 
 				|| this._downTextDeltaX != 1 

@@ -44,7 +44,7 @@ namespace ZaltaVex.Licensing.v5
 		/// <summary>
 		/// A button with no skin of its own follows the shared default.
 		/// </summary>
-		void OnDefaultSkinChanged()
+		void UseDefaultSkin()
 		{
 			SkinOverride = _defaultSkin;
 		}

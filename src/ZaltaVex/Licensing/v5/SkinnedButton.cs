@@ -30,10 +30,10 @@ namespace ZaltaVex.Licensing.v5
 		{
 			get
 			{ 
-				// With no override set, OnDefaultSkinChanged is called to fill _skin before it is
+				// With no override set, UseDefaultSkin is called to fill _skin before it is
 				// returned.
 				if (_skin == null)
-					OnDefaultSkinChanged();
+					UseDefaultSkin();
 				return _skin;
 			}
 			set
@@ -57,7 +57,7 @@ namespace ZaltaVex.Licensing.v5
 			if (_skin != null)
 				_skin.ValueChanged -= new EventHandler(OnSkinChanged);
 			_skin = null;
-			OnDefaultSkinChanged();
+			UseDefaultSkin();
 		}
 
 		public static Skin DefaultSkin

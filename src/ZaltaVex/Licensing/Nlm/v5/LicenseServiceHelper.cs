@@ -16,23 +16,23 @@ namespace ZaltaVex.Licensing.Nlm.v5
             string scheme = address.Scheme;
             if (scheme == "http" || scheme == LicenseStrings.GetString(1374))
             {
-                var w6 = new BasicHttpBinding();
-                w6.Security.Mode = BasicHttpSecurityMode.None;
-                return w6;
+                var binding = new BasicHttpBinding();
+                binding.Security.Mode = BasicHttpSecurityMode.None;
+                return binding;
             }
             if (scheme == "net.tcp")
             {
-                var w7 = new NetTcpBinding(SecurityMode.None, false);
-                w7.Name = string.Concat(w7.Name, address.Port.ToString());
-                return w7;
+                var binding = new NetTcpBinding(SecurityMode.None, false);
+                binding.Name = string.Concat(binding.Name, address.Port.ToString());
+                return binding;
             }
             if (scheme == "net.pipe")
             {
-                var w8 = new NetNamedPipeBinding();
-                w8.Security.Mode = NetNamedPipeSecurityMode.None;
-                return w8;
+                var binding = new NetNamedPipeBinding();
+                binding.Security.Mode = NetNamedPipeSecurityMode.None;
+                return binding;
             }
-            throw new NotSupportedException(string.Format(Resources.CommunicationException, address.Scheme));
+            throw new NotSupportedException(string.Format(Resources.UnsupportedScheme, address.Scheme));
         }
         
         public static bool IsTransientFault(Exception ex)

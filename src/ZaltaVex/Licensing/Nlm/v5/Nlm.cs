@@ -34,12 +34,12 @@ namespace ZaltaVex.Licensing.Nlm.v5
     [Serializable]
     internal partial class NetworkLicenseServiceException : LicenseServiceExceptionBase
     {
-        internal NetworkLicenseServiceExceptionDetails Details;
-        internal string Message;
+        internal NetworkLicenseServiceExceptionDetails ServiceDetails;
+        internal string ServiceMessage;
         
-        public NetworkLicenseServiceException() : this((NetworkLicenseServiceExceptionDetails) null) {}
+        public NetworkLicenseServiceException() : this(null) {}
         
-        public NetworkLicenseServiceException(NetworkLicenseServiceExceptionDetails details) : this(details, (Exception) null) {}
+        public NetworkLicenseServiceException(NetworkLicenseServiceExceptionDetails details) : this(details, null) {}
         
         protected NetworkLicenseServiceException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
         {
@@ -52,11 +52,11 @@ namespace ZaltaVex.Licensing.Nlm.v5
         {
             get
             {
-                return Details;
+                return ServiceDetails;
             }
             private set
             {
-                Details = value;
+                ServiceDetails = value;
             }
         }
         
@@ -64,11 +64,11 @@ namespace ZaltaVex.Licensing.Nlm.v5
         {
             get
             {
-                return Message;
+                return ServiceMessage;
             }
             private set
             {
-                Message = value;
+                ServiceMessage = value;
             }
         }
     }

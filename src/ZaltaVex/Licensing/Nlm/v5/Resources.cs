@@ -5,6 +5,6 @@ namespace ZaltaVex.Licensing.Nlm.v5
         /// <summary>
         /// The message for an address whose URI scheme ({0}) has no binding.
         /// </summary>
-        internal const string CommunicationException = "The licence service cannot be reached over the URI scheme '{0}'.";
+        internal const string UnsupportedScheme = "The licence service cannot be reached over the URI scheme '{0}'.";
     }
 }
