@@ -126,7 +126,7 @@ namespace Chart5D
                 }
                 // Sized by Num[0], the largest group. Shorter groups leave their last slot as
                 // default(Color), which is empty.
-                Color[,] colorsd = new Color[GroupCount, Num[0]];
+                Color[,] gradients = new Color[GroupCount, Num[0]];
                 for (int k = 0; k < GroupCount; k++)
                 {
                     // The first half runs from near PaletteStart up to PaletteMid. It is filled
@@ -141,7 +141,7 @@ namespace Chart5D
                         int r = c2.R - (c2.R - c1.R) * i / number;
                         int g = c2.G - (c2.G - c1.G) * i / number;
                         int b = c2.B - (c2.B - c1.B) * i / number;
-                        colorsd[k, number - i - 1] = Color.FromArgb(255, r, g, b);
+                        gradients[k, number - i - 1] = Color.FromArgb(255, r, g, b);
                     }
                     // The second half steps from Mid toward PaletteEnd. It starts at i = 1 so Mid
                     // is not written twice, and the last slot is exactly End.
@@ -153,7 +153,7 @@ namespace Chart5D
                         int r = c1.R + (c2.R - c1.R) * i / number2;
                         int g = c1.G + (c2.G - c1.G) * i / number2;
                         int b = c1.B + (c2.B - c1.B) * i / number2;
-                        colorsd[k, i + number - 1] = Color.FromArgb(255, r, g, b);
+                        gradients[k, i + number - 1] = Color.FromArgb(255, r, g, b);
                     }
                 }
                 // Emits row by row across the groups, so neighbouring series come from different
@@ -165,13 +165,13 @@ namespace Chart5D
                         // Empty slots only occur in the trailing short groups, because the
                         // remainder went to the first ones. Breaking here skips just those slots,
                         // so exactly size colours are returned.
-                        if (colorsd[j, i].IsEmpty == true)
+                        if (gradients[j, i].IsEmpty == true)
                         {
                             break;
                         }
                         else
                         {
-                            colors.Add(colorsd[j, i]);
+                            colors.Add(gradients[j, i]);
                         }
                     }
                 }
