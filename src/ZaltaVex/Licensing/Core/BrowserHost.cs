@@ -355,8 +355,8 @@ namespace ZaltaVex.Licensing.Core {
          }
          
          uint IProtocolInfo.ParseUrl(string url, uint parseAction, uint parseFlags, IntPtr result, uint resultLength, out uint resultSize, uint reserved) {
-            // All three URL services return HrDefaultAction and produce no output. resultSize is zeroed
-            // so the out value is defined.
+            // All three URL services return HrDefaultAction and produce no output. resultSize is
+            // zeroed so the out value is defined.
             resultSize = 0;
             return HrCodes.HrDefaultAction;
          }
